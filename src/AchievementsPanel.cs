@@ -1,0 +1,38 @@
+using UnityEngine;
+using System.Collections.Generic; 
+
+public class AchievementsPanel : Area {
+
+	[SerializeField]
+	private GameObject WoodTop;
+	[SerializeField]
+	private GameObject WoodBottom;
+
+	[SerializeField]
+	private tk2dUIScrollableArea t2dScroll;
+
+	[SerializeField]
+	private tk2dUILayout itemButton;
+
+	List<GameObject> Regionlist;
+
+	public void Initialize(){
+
+		// Each call adds ten copies of the item template, each inserted before the container's
+		// last item.
+		for (int i = 0; i<10; i++) {
+			tk2dUILayout go = Instantiate(itemButton) as tk2dUILayout;
+			t2dScroll.ContentLayoutContainer.AddLayoutAtIndex(go, tk2dUILayoutItem.FixedSizeLayoutItem(),t2dScroll.ContentLayoutContainer.ItemCount - 1);
+			// Copies start in the template's active state, so they are activated explicitly.
+			go.gameObject.SetActive(true);
+		}
+
+	}
+
+	public void onItemClicked(tk2dUIItem clickedUIItem){
+
+		Debug.Log ("clicked");
+
+	}
+
+}
