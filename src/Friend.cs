@@ -45,7 +45,7 @@ public class Friend
 
         isVirtual = true;
 
-        if (character == VirtualFriend.Character.Character)
+        if (character == VirtualFriend.Character.Man)
             SetVirtualScore3();
         else if (character == VirtualFriend.Character.Woman)
             SetVirtualScore2();

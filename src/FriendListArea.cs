@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using Vectrosity;
 using UnityEngine;
-using SocialPlatforms;
 
 /// <summary>
 /// Class that handles the behavior of the page inside a dialog that displays the players' friends, those that also play the game and earn more coins

@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using UnityEngine.UI;
 
 using SmartLocalization;
 
@@ -282,7 +281,7 @@ public class GameController : MonoBehaviour
                             var m_goTextPrefab = (ScriptText)Instantiate(goTextPrefab);
                             m_goTextPrefab.OnStateChanged += delegate(ScriptText sender2)
                             {
-                                if (sender2.CurrentState == ScriptText.State.Off)
+                                if (sender2.CurrentState == ScriptText.State.Hided)
                                 {
                                     levelController.Resume();
                                 }
@@ -309,7 +308,7 @@ public class GameController : MonoBehaviour
                             var m_goTextPrefab = (ScriptText)Instantiate(goTextPrefab);
                             m_goTextPrefab.OnStateChanged += delegate(ScriptText sender2)
                             {
-                                if (sender2.CurrentState == ScriptText.State.Off)
+                                if (sender2.CurrentState == ScriptText.State.Hided)
                                 {
                                     levelController.Resume();
                                 }
@@ -446,7 +445,7 @@ public class GameController : MonoBehaviour
         }
         // Only a Cute game over continues to the completion text. Any other type leaves this
         // coroutine without further action.
-        if(levelController.gameOverType == LevelController.GameOverType.Cute)
+        if(levelController.gameOverType == LevelController.GameOverType.BombCut)
         {
             levelController.BreakBonuses();
             yield return new WaitForSeconds(0.5f);
@@ -454,7 +453,7 @@ public class GameController : MonoBehaviour
             levelCompletedText.Text = LanguageManager.Instance.GetTextValue("Game.LevelCompleted");
             levelController.ScoreBar.StartFinalAnim();
             levelCompletedText.OnStateChanged += delegate(ScriptText sender1) {
-                if (sender1.CurrentState == ScriptText.State.Off)
+                if (sender1.CurrentState == ScriptText.State.Hided)
                 {
                     // The bonus-ingredients tutorial cook appears only on level 2, and only while
                     // it is the player's current level.
@@ -491,7 +490,7 @@ public class GameController : MonoBehaviour
             ScriptText bonusText = (ScriptText)Instantiate(finalTextPrefab);
             bonusText.Text = LanguageManager.Instance.GetTextValue("Game.BonusWave");
             bonusText.OnStateChanged += delegate(ScriptText sender2) {
-                if (sender2.CurrentState == ScriptText.State.Off)
+                if (sender2.CurrentState == ScriptText.State.Hided)
                 {
                     levelController.StartBonusFrenzy();
                 }
@@ -538,14 +537,14 @@ public class GameController : MonoBehaviour
             // OnBonus.
             levelController.Lifebar.OnBonus += OnFinalBonus;
             levelCompletedText.OnStateChanged += delegate(ScriptText sender1) {
-                if (sender1.CurrentState == ScriptText.State.Off)
+                if (sender1.CurrentState == ScriptText.State.Hided)
                 {
                     if (levelController.Lifebar.Lives > 0)
                     {
                         ScriptText bonusText = (ScriptText)Instantiate(finalTextPrefab);
                         bonusText.Text = LanguageManager.Instance.GetTextValue("Game.BonusPoints");
                         bonusText.OnStateChanged += delegate(ScriptText sender2) {
-                            if (sender2.CurrentState == ScriptText.State.Off)
+                            if (sender2.CurrentState == ScriptText.State.Hided)
                             {
                                 levelController.Lifebar.ShowNoWasteBonus(delegate()
                                 {
@@ -589,7 +588,7 @@ public class GameController : MonoBehaviour
         {
             yield return null;
         }
-        if (levelController.gameOverType == LevelController.GameOverType.Cute)
+        if (levelController.gameOverType == LevelController.GameOverType.BombCut)
         {
             levelController.BreakBonuses();
             yield return new WaitForSeconds(0.5f);
@@ -597,7 +596,7 @@ public class GameController : MonoBehaviour
             levelCompletedText.Text = LanguageManager.Instance.GetTextValue("Game.LevelCompleted");
             levelController.OrderBar.Hide();
             levelCompletedText.OnStateChanged += delegate(ScriptText sender1) {
-                if (sender1.CurrentState == ScriptText.State.Off)
+                if (sender1.CurrentState == ScriptText.State.Hided)
                 {
                     StartFinalBonus();
                 }
@@ -621,7 +620,7 @@ public class GameController : MonoBehaviour
 
     private void OnFailedTextStatusChanged(ScriptText sender)
     {
-        if (sender.CurrentState == ScriptText.State.Off)
+        if (sender.CurrentState == ScriptText.State.Hided)
         {
             StartCoroutine(ShowFinalDialog());
         }
@@ -692,7 +691,7 @@ public class GameController : MonoBehaviour
         disableBlades = true;
         // Any game over type other than Cute counts as a failure, which removes a life and shows
         // the failed dialog.
-        if (levelController.gameOverType != LevelController.GameOverType.Cute)
+        if (levelController.gameOverType != LevelController.GameOverType.BombCut)
         {
             Achievement.Increment("YOUR_ACHIEVEMENT_ID_FAIL", 1);
             PlayerData.RemoveLife(levelNumber);
@@ -866,7 +865,7 @@ public class GameController : MonoBehaviour
 
                 // Up plays the cup animation with celebration effects, NoCup plays it without
                 // them, and None hides the cook.
-                if (animationResult == FriendListArea.PositionResultChange.Up)
+                if (animationResult == FriendListArea.PositionResultChange.Cup)
                 {
                     tutorialKuchar.StartCupAnimation(true);
                     confety.Play();
@@ -1402,7 +1401,7 @@ public class GameController : MonoBehaviour
 
     void OnGoTextStatusChanged(ScriptText sender)
     {
-        if (sender.CurrentState == ScriptText.State.Off)
+        if (sender.CurrentState == ScriptText.State.Hided)
         {
             levelController.Resume();
             StartCoroutine(TutorialController1());
@@ -1643,7 +1642,7 @@ public class GameController : MonoBehaviour
                 ScriptScreenFlash flash = (ScriptScreenFlash)Instantiate(screenFlashPrefab);
                 flash.Flash(Color.white, 0.17f, 0.6f, null);
                 cameraShake.Shake(20f, 0.6f);
-				levelController.Background.Disperse();
+				levelController.Background.Disperse(0f, 0.6f);
 				levelController.ClearItems();
 			}
         }

@@ -162,7 +162,7 @@ public class LeaderboardDialog : ScrollableDialog
     {
         ResultState = Result.Next;
 
-        while (!CurrentState.Equals(State.Showed))
+        while (!CurrentState.Equals(State.On))
         {
             yield return null;
         }

@@ -163,7 +163,7 @@ public class NoLivesDialog : Dialog
 
     void Update()
     {
-        PlayerData.UpdateLife(livesText, livesTime);
+        PlayerData.UpdateLife(livesText, livesTime, null);
     }
 
     public void AskLife(tk2dUIItem clickedUIItem)

@@ -104,8 +104,8 @@ public class OrdersController : MonoBehaviour
 				cook.HideCook();
 		});
 		cook.ShowCook(delegate(ScriptCook sender) {
-			// The callback runs only when the cook reports Idle.
-			if (sender.CurrentState == ScriptCook.State.Idle) if (callback != null) callback();
+			// The callback runs only when the cook reports On.
+			if (sender.CurrentState == ScriptCook.State.On) if (callback != null) callback();
 		});
 		yield return new WaitForSeconds(0.5f);
 		// The trash sprite appears half a second after the cook starts showing.

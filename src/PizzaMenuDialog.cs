@@ -304,7 +304,7 @@ public class PizzaMenuDialog : ScrollableDialog
                 
                 cook.OnStatusChanged += delegate(ScriptCook cooksender)
                 {
-                    if (cooksender.CurrentState == ScriptCook.State.Hidden)
+                    if (cooksender.CurrentState == ScriptCook.State.Off)
                     {
                         dimm.transform.localPosition = new Vector3(dimm.transform.localPosition.x, dimm.transform.localPosition.y, 120f);
                         
@@ -329,7 +329,7 @@ public class PizzaMenuDialog : ScrollableDialog
 
                 cook.OnStatusChanged += delegate(ScriptCook cooksender)
                 {
-                    if (cooksender.CurrentState == ScriptCook.State.Hidden)
+                    if (cooksender.CurrentState == ScriptCook.State.Off)
                     {
                         dimm.transform.localPosition = new Vector3(dimm.transform.localPosition.x, dimm.transform.localPosition.y, 120f);
                     }

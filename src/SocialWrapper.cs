@@ -189,11 +189,11 @@ public static class SocialWrapper {
 	}
 
 	static void OnFacebookDialogStatusChange(Dialog sender) {
-		if (sender.CurrentState == Dialog.State.Showed) {
+		if (sender.CurrentState == Dialog.State.Off) {
 			Dialog.Result result = sender.ResultState;
 			switch (result) {
 				case Dialog.Result.Close:
-					if ((sender as FacebookDialog).Type == FacebookDialog.DialogType.ConnectingDialog) {
+					if ((sender as FacebookDialog).Type == FacebookDialog.DialogType.Connecting) {
 						if(DialogSettings != null)
 							DialogSettings.ShowDialog();
 					}

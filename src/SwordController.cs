@@ -12,7 +12,7 @@ public static class SwordController
     /// <summary>
     /// freeze=0, double=1, vajce=10, krit=6, dubel=3, freedom=4, combo=5, zhivot=7, bubble=8, money=9, pumpkin=2
     /// </summary>
-    public enum Type{ Freeze, Double, Pumpkin, Deflect,  Freedom, Combo, Critical, Lives, Bubble, Money, Vajce };
+    public enum Type{ Freeze, Double, Pumpkin, Deflect,  Freedom, Combo, Critical, Lives, Bubble, Money, Vajce, Start };
 
     const int MAX_LEVEL = 3;
     const string KEY = "SWORD_DATA_KEY_PLACEHOLDER";

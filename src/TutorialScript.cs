@@ -650,7 +650,7 @@ public class TutorialScript : MonoBehaviour {
 		ActualTutorialType = TutorialType.SwordDialog;
 		
 		DialogNewFeature.InitBlade(CurrentSwordDialogTutorial);
-		DialogNewFeature.InitCook(ScriptCook.Type.Tutorial);
+		DialogNewFeature.InitCook(new ScriptCook.Type[]{ScriptCook.Type.Tutorial});
 		DialogNewFeature.ShowDialog();
 		DialogNewFeature.AnimAfterShow();
 	}

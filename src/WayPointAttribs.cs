@@ -178,7 +178,7 @@ public class WayPointAttribs : MonoBehaviour
 				Krabica.GetComponent<Renderer>().material = materials[3];			
 			}
 			
-			else if(Mode == LevelController.ModeType.Common)
+			else if(Mode == LevelController.ModeType.Time)
 			{
 				Vrchnak.GetComponent<Renderer>().material = materials[0];
 				Krabica.GetComponent<Renderer>().material = materials[0];

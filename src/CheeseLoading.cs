@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Loading spinner; shown and hidden through its object.
+/// </summary>
+public class CheeseLoading : MonoBehaviour
+{
+}

@@ -1,0 +1,45 @@
+// The host's side of the Unity stand-in (not Unity's API): the scene table, field bindings, frame stepping and reset for the example and the tests.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+	public static class Host
+	{
+		// Scene name -> builds the scene's root objects (new GameObject + AddComponent); Application.LoadLevel runs it.
+		public static readonly Dictionary<string, Action> Scenes = new Dictionary<string, Action>();
+		// Seconds of unscaled time per frame.
+		public static float FrameDelta = 1f / 60f;
+		// Set by Application.Quit; Run stops.
+		public static bool Quitted;
+		// Every Debug.LogError and exception caught in game code since the last Reset.
+		public static readonly List<string> Errors = new List<string>();
+		// What Application.internetReachability reports.
+		public static NetworkReachability Reachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+		internal static readonly Dictionary<string, Type> bindings = new Dictionary<string, Type>();
+
+		// A placeholder for field `field` of `owner` (or its subclasses) gets a component of `concrete`.
+		public static void Bind(Type owner, string field, Type concrete) { bindings[owner.FullName + "." + field] = concrete; }
+
+		public static void Step() { Engine.Step(); }
+
+		public static void Run(int frames)
+		{
+			for (int i = 0; i < frames && !Quitted; i++)
+			{
+				Engine.Step();
+			}
+		}
+
+		// Sends OnApplicationPause(paused) to every active script.
+		public static void Pause(bool paused) { Engine.Broadcast("OnApplicationPause", paused); }
+
+		// Drops every object (kept ones too) without messages; clock, input, queues and errors start over; PlayerPrefs re-read from its file.
+		public static void Reset()
+		{
+			Engine.Reset();
+			Quitted = false;
+			Errors.Clear();
+		}
+	}
+}
