@@ -85,7 +85,6 @@ namespace UnityEngine
 		public static float deltaTime { get { return inFixed ? fixedDeltaTime : frameDelta * scale; } }
 		public static float time { get; internal set; }
 		public static float unscaledDeltaTime { get { return frameDelta; } }
-		public static float unscaledTime { get { return realtimeSinceStartup; } }
 		public static float realtimeSinceStartup { get; internal set; }
 		public static float timeSinceLevelLoad { get { return time - levelStart; } }
 		public static float fixedDeltaTime { get; set; } = 0.02f;

@@ -13,13 +13,18 @@ namespace UnityEngine
 		public AudioClip clip;
 		public float volume = 1f;
 		public bool loop;
-		[NonSerialized] bool playing;
 
-		public bool isPlaying { get { return playing; } }
+		public void Play()
+		{
+		}
 
-		public void Play() { playing = true; }
-		public void Stop() { playing = false; }
-		public void Pause() { playing = false; }
+		public void Stop()
+		{
+		}
+
+		public void Pause()
+		{
+		}
 
 		public static void PlayClipAtPoint(AudioClip clip, Vector3 position)
 		{
@@ -32,6 +37,5 @@ namespace UnityEngine
 
 	public class AudioListener : Behaviour
 	{
-		public static float volume = 1f;
 	}
 }

@@ -14,7 +14,7 @@ namespace UnityEngine
 		internal static bool inFrame;
 		internal static string pendingLevel;
 		static List<KeyValuePair<Object, float>> doomed = new List<KeyValuePair<Object, float>>();
-		static Dictionary<string, MethodInfo> methods = new Dictionary<string, MethodInfo>();
+		static Dictionary<ValueTuple<Type, string, int>, MethodInfo> methods = new Dictionary<ValueTuple<Type, string, int>, MethodInfo>();
 		static Dictionary<string, Type> types = new Dictionary<string, Type>();
 
 		internal static void Register(GameObject go)
@@ -81,7 +81,7 @@ namespace UnityEngine
 		// Finds a method by name on the type or its bases, private ones included.
 		internal static MethodInfo Method(Type type, string name, int argc)
 		{
-			string key = type.FullName + ":" + name + ":" + argc;
+			ValueTuple<Type, string, int> key = ValueTuple.Create(type, name, argc);
 			MethodInfo m;
 			if (methods.TryGetValue(key, out m))
 			{
@@ -158,11 +158,14 @@ namespace UnityEngine
 			}
 			foreach (Assembly a in AppDomain.CurrentDomain.GetAssemblies())
 			{
-				foreach (Type x in a.GetTypes())
+				if (!a.IsDynamic)
 				{
-					if ((x.Name == name || x.FullName == name) && typeof(Object).IsAssignableFrom(x))
+					foreach (Type x in a.GetExportedTypes())
 					{
-						t = x;
+						if ((x.Name == name || x.FullName == name) && typeof(Object).IsAssignableFrom(x))
+						{
+							t = x;
+						}
 					}
 				}
 			}
@@ -270,17 +273,21 @@ namespace UnityEngine
 			}
 		}
 
-		internal static void Reset()
+		internal static void Reset(bool keepPersistent)
 		{
-			foreach (GameObject go in objects)
+			foreach (GameObject go in objects.ToArray())
 			{
+				if (keepPersistent && go.transform.root.go.keep)
+				{
+					continue;
+				}
 				go.destroyed = true;
 				foreach (Component c in go.components)
 				{
 					c.destroyed = true;
 				}
+				objects.Remove(go);
 			}
-			objects.Clear();
 			coroutines.Clear();
 			doomed.Clear();
 			roots.Clear();
@@ -328,6 +335,8 @@ namespace UnityEngine
 						DestroyNow(go);
 					}
 				}
+				Application.loadedLevelName = name;
+				Time.levelStart = Time.time;
 				built = new List<GameObject>();
 				List<GameObject> made = built;
 				try
@@ -341,6 +350,7 @@ namespace UnityEngine
 				roots.Clear();
 				foreach (GameObject go in made.ToArray())
 				{
+					go.placeholder = true;
 					roots.AddRange(go.components);
 				}
 				foreach (Component c in roots.ToArray())
@@ -349,8 +359,6 @@ namespace UnityEngine
 				}
 				built = null;
 				roots.Clear();
-				Application.loadedLevelName = name;
-				Time.levelStart = Time.time;
 				foreach (GameObject go in made.ToArray())
 				{
 					Refresh(go);
@@ -502,11 +510,11 @@ namespace UnityEngine
 			}
 			GameObject go = obj as GameObject;
 			Component c = obj as Component;
-			if (go == null && c is Transform)
+			if (c is Transform)
 			{
-				go = c.go;
+				Debug.LogError("Can't destroy Transform component of '" + c.name + "'.");
 			}
-			if (go != null)
+			else if (go != null)
 			{
 				Transform p = go.transform.parentField;
 				if (p != null)
@@ -568,7 +576,6 @@ namespace UnityEngine
 
 		// ---- serialized fields: cloning and placeholders
 
-		const int MaxDepth = 4;
 		const int ArrayCount = 3;
 		static readonly object Skip = new object();
 		static Dictionary<Type, List<FieldInfo>> fieldCache = new Dictionary<Type, List<FieldInfo>>();
@@ -597,7 +604,8 @@ namespace UnityEngine
 		}
 
 		static bool IsList(Type t) { return t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>); }
-		static bool IsSerializableClass(Type t) { return t.IsClass && !t.IsAbstract && t.IsDefined(typeof(SerializableAttribute), false) && !typeof(Object).IsAssignableFrom(t) && t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null; }
+		// A [Serializable] class of the game's or a library's own (not the runtime's, like Dictionary).
+		static bool IsSerializableClass(Type t) { return t.IsClass && !t.IsAbstract && t.Assembly != typeof(object).Assembly && t.IsDefined(typeof(SerializableAttribute), false) && !typeof(Object).IsAssignableFrom(t) && t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null; }
 
 		internal static Object Clone(Object original, Vector3? position, Quaternion? rotation)
 		{
@@ -723,19 +731,19 @@ namespace UnityEngine
 				}
 				return b;
 			}
-			if (IsSerializableClass(v.GetType()))
+			if (IsSerializableClass(type) && v.GetType() == type)
 			{
-				object b = Activator.CreateInstance(v.GetType(), true);
+				object b = Activator.CreateInstance(type, true);
 				CopyFields(v, b, map, nest + 1);
 				return b;
 			}
 			return Skip;
 		}
 
-		// Gives the null serialized references of c blank objects, to MaxDepth levels of placeholders.
+		// Gives the null serialized references of c blank objects, to Host.PlaceholderDepth levels.
 		internal static void Fill(Component c, int depth)
 		{
-			if (depth >= MaxDepth)
+			if (depth >= Host.PlaceholderDepth)
 			{
 				return;
 			}
@@ -807,19 +815,23 @@ namespace UnityEngine
 		static Object MakeFor(Type declared, string name, Component owner, int depth)
 		{
 			Type t = declared;
+			bool active = true;
 			for (Type o = owner.GetType(); o != null; o = o.BaseType)
 			{
-				Type bound;
+				KeyValuePair<Type, bool> bound;
 				if (Host.bindings.TryGetValue(o.FullName + "." + name, out bound))
 				{
-					t = bound;
+					t = bound.Key;
+					active = bound.Value;
 					break;
 				}
 			}
 			bool template = name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0;
 			if (t == typeof(GameObject))
 			{
-				return MakePlaceholder(name, owner.transform, depth + 1, template);
+				GameObject p = MakePlaceholder(name, owner.transform, depth + 1, template);
+				p.activeField = active;
+				return p;
 			}
 			if (typeof(Component).IsAssignableFrom(t))
 			{
@@ -838,6 +850,7 @@ namespace UnityEngine
 					}
 				}
 				GameObject g = MakePlaceholder(name, owner.transform, depth + 1, template);
+				g.activeField = active;
 				if (t == typeof(Transform))
 				{
 					return g.transform;

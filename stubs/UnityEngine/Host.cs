@@ -14,12 +14,15 @@ namespace UnityEngine
 		public static bool Quitted;
 		// Every Debug.LogError and exception caught in game code since the last Reset.
 		public static readonly List<string> Errors = new List<string>();
+		// How many levels of blank objects a scene or prefab gets for its null references.
+		public static int PlaceholderDepth = 3;
 		// What Application.internetReachability reports.
 		public static NetworkReachability Reachability = NetworkReachability.ReachableViaLocalAreaNetwork;
-		internal static readonly Dictionary<string, Type> bindings = new Dictionary<string, Type>();
+		internal static readonly Dictionary<string, KeyValuePair<Type, bool>> bindings = new Dictionary<string, KeyValuePair<Type, bool>>();
 
-		// A placeholder for field `field` of `owner` (or its subclasses) gets a component of `concrete`.
-		public static void Bind(Type owner, string field, Type concrete) { bindings[owner.FullName + "." + field] = concrete; }
+		// A placeholder for field `field` of `owner` (or its subclasses) gets a component of `concrete`,
+		// on an object that starts inactive when `active` is false (as hidden dialogs do in a scene).
+		public static void Bind(Type owner, string field, Type concrete, bool active = true) { bindings[owner.FullName + "." + field] = new KeyValuePair<Type, bool>(concrete, active); }
 
 		public static void Step() { Engine.Step(); }
 
@@ -34,11 +37,13 @@ namespace UnityEngine
 		// Sends OnApplicationPause(paused) to every active script.
 		public static void Pause(bool paused) { Engine.Broadcast("OnApplicationPause", paused); }
 
-		// Drops every object (kept ones too) without messages; clock, input, queues and errors start over; PlayerPrefs re-read from its file.
-		public static void Reset()
+		// Drops every object without messages (DontDestroyOnLoad ones too, unless keepPersistent);
+		// clock, input, coroutines, queues and errors start over; PlayerPrefs is re-read from its file.
+		public static void Reset(bool keepPersistent = false)
 		{
-			Engine.Reset();
+			Engine.Reset(keepPersistent);
 			Quitted = false;
+			Reachability = NetworkReachability.ReachableViaLocalAreaNetwork;
 			Errors.Clear();
 		}
 	}

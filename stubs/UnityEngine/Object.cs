@@ -164,16 +164,27 @@ namespace UnityEngine
 
 		public Component GetComponent(Type type)
 		{
+			Component found = Find(type);
+			if (found != null)
+			{
+				return found;
+			}
+			if (placeholder && !type.IsAbstract && !type.IsInterface && !destroyed)
+			{
+				return AddComponent(type);
+			}
+			return null;
+		}
+
+		// Lookup without a placeholder's adding.
+		internal Component Find(Type type)
+		{
 			foreach (Component c in components)
 			{
 				if (type.IsInstanceOfType(c) && !c.destroyed)
 				{
 					return c;
 				}
-			}
-			if (placeholder && !type.IsAbstract && !type.IsInterface && !destroyed)
-			{
-				return AddComponent(type);
 			}
 			return null;
 		}
@@ -247,8 +258,6 @@ namespace UnityEngine
 				Debug.LogError("SendMessage " + methodName + " has no receiver!");
 			}
 		}
-
-		public bool CompareTag(string t) { return tag == t; }
 
 		public static GameObject Find(string name)
 		{

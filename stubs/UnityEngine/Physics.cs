@@ -98,6 +98,11 @@ namespace UnityEngine
 			}
 			acceleration = Vector3.zero;
 			angularAcceleration = Vector3.zero;
+			SpringJoint joint = (SpringJoint)gameObject.Find(typeof(SpringJoint));
+			if (joint != null && !isKinematic)
+			{
+				joint.Hold(this);
+			}
 		}
 	}
 
@@ -106,6 +111,23 @@ namespace UnityEngine
 		public Vector3 anchor;
 		public Vector3 connectedAnchor;
 		public float maxDistance;
+
+		// Taken as a rope: the anchor stays within maxDistance of connectedAnchor (world space, no connected body).
+		internal void Hold(Rigidbody rb)
+		{
+			Vector3 d = transform.TransformPoint(anchor) - connectedAnchor;
+			float m = d.magnitude;
+			if (m > maxDistance && m > 0f)
+			{
+				Vector3 n = d / m;
+				transform.position -= n * (m - maxDistance);
+				float outward = Vector3.Dot(rb.velocity, n);
+				if (outward > 0f)
+				{
+					rb.velocity -= n * outward;
+				}
+			}
+		}
 	}
 
 	public class Collider : Behaviour
@@ -212,7 +234,7 @@ namespace UnityEngine
 		{
 			for (Transform t = c.transform; t != null; t = t.parent)
 			{
-				Rigidbody rb = t.gameObject.GetComponent<Rigidbody>();
+				Rigidbody rb = (Rigidbody)t.gameObject.Find(typeof(Rigidbody));
 				if (rb != null)
 				{
 					return rb;
@@ -279,17 +301,19 @@ namespace UnityEngine
 				rb.Step(dt);
 			}
 			List<Collider> all = Live();
+			Rigidbody[] bodies = all.ConvertAll(Body).ToArray();
+			Bounds[] boxes = all.ConvertAll(c => c.WorldBounds()).ToArray();
 			HashSet<KeyValuePair<Collider, Collider>> now = new HashSet<KeyValuePair<Collider, Collider>>();
 			for (int i = 0; i < all.Count; i++)
 			{
 				for (int j = i + 1; j < all.Count; j++)
 				{
 					Collider a = all[i], b = all[j];
-					if (!(a.isTrigger || b.isTrigger) || (Body(a) == null && Body(b) == null) || Body(a) == Body(b) && Body(a) != null)
+					if (!(a.isTrigger || b.isTrigger) || (bodies[i] == null && bodies[j] == null) || bodies[i] == bodies[j] && bodies[i] != null)
 					{
 						continue;
 					}
-					Bounds ba = a.WorldBounds(), bb = b.WorldBounds();
+					Bounds ba = boxes[i], bb = boxes[j];
 					if (ba.min.x <= bb.max.x && bb.min.x <= ba.max.x && ba.min.y <= bb.max.y && bb.min.y <= ba.max.y && ba.min.z <= bb.max.z && bb.min.z <= ba.max.z)
 					{
 						KeyValuePair<Collider, Collider> pair = new KeyValuePair<Collider, Collider>(a, b);
