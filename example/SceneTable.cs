@@ -1,0 +1,38 @@
+using System;
+using UnityEngine;
+
+// The host's scene table: the root objects of each scene, and the concrete types of fields that
+// a scene would fill. Scenes and art are not written: the Unity stand-in fills the rest with
+// placeholders.
+public static partial class SceneTable
+{
+	public const string FirstScene = "sceneMenu";
+
+	public static void Register()
+	{
+		Host.Scenes["sceneMenu"] = Menu;
+		Host.Scenes["sceneLoading"] = delegate { Root<LoadingScript>(); };
+		RegisterGame();
+		RegisterMap();
+	}
+
+	static T Root<T>() where T : Component
+	{
+		return new GameObject(typeof(T).Name).AddComponent<T>();
+	}
+
+	// Dialogs and panels wait hidden in a scene until they are shown.
+	static void Hidden(Type owner, params string[] fields)
+	{
+		foreach (string field in fields)
+		{
+			Host.Bind(owner, field, owner.GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic).FieldType, false);
+		}
+	}
+
+	static void Menu()
+	{
+		Hidden(typeof(SceneMenuController), "facebookDialog", "resetDataDialog", "quitDialog", "menuBar", "DialogSettings");
+		Root<SceneMenuController>();
+	}
+}
