@@ -32,7 +32,18 @@ public static partial class SceneTable
 
 	static void Menu()
 	{
-		Hidden(typeof(SceneMenuController), "facebookDialog", "resetDataDialog", "quitDialog", "menuBar", "DialogSettings");
+		// The dialogs start active, as in the scene: their Start hides them one frame later.
+		Hidden(typeof(SceneMenuController), "menuBar");
+		// One dim overlay for every dialog. The settings dialog's own dialogs stand beside it, not
+		// under it, since it hides itself when it hands over to one; the plain Dialog made first is
+		// its instructions dialog.
+		Host.Bind(typeof(SettingsDialog), "aboutDialog", typeof(AboutDialog));
+		Root<ScriptDimm>();
+		Root<Dialog>();
+		Root<AboutDialog>();
+		Root<LanguageDialog>();
+		Root<LogoutDialog>();
+		Root<GooglePlayErrorDialog>();
 		Root<SceneMenuController>();
 	}
 }

@@ -443,9 +443,9 @@ public class GameController : MonoBehaviour
         {
             yield return null;
         }
-        // Only a Cute game over continues to the completion text. Any other type leaves this
-        // coroutine without further action.
-        if(levelController.gameOverType == LevelController.GameOverType.BombCut)
+        // Only a level that is not over (None) continues to the completion text. Any other type
+        // leaves this coroutine without further action.
+        if(levelController.gameOverType == LevelController.GameOverType.None)
         {
             levelController.BreakBonuses();
             yield return new WaitForSeconds(0.5f);
@@ -588,7 +588,7 @@ public class GameController : MonoBehaviour
         {
             yield return null;
         }
-        if (levelController.gameOverType == LevelController.GameOverType.BombCut)
+        if (levelController.gameOverType == LevelController.GameOverType.None)
         {
             levelController.BreakBonuses();
             yield return new WaitForSeconds(0.5f);
@@ -689,9 +689,9 @@ public class GameController : MonoBehaviour
         yield return new WaitForSeconds(1f);
         // Blades stay disabled from here on, so slicing cannot change the counters read below.
         disableBlades = true;
-        // Any game over type other than Cute counts as a failure, which removes a life and shows
+        // Any game over type other than None counts as a failure, which removes a life and shows
         // the failed dialog.
-        if (levelController.gameOverType != LevelController.GameOverType.BombCut)
+        if (levelController.gameOverType != LevelController.GameOverType.None)
         {
             Achievement.Increment("YOUR_ACHIEVEMENT_ID_FAIL", 1);
             PlayerData.RemoveLife(levelNumber);
@@ -863,7 +863,7 @@ public class GameController : MonoBehaviour
                     panel.ShowPanel();
                 }
 
-                // Up plays the cup animation with celebration effects, NoCup plays it without
+                // Cup plays the cup animation with celebration effects, NoCup plays it without
                 // them, and None hides the cook.
                 if (animationResult == FriendListArea.PositionResultChange.Cup)
                 {

@@ -1127,7 +1127,7 @@ public class LevelController : MonoBehaviour
 
             // The first bonus comes after 7 seconds only on the level right after the one that
             // unlocks Double.
-            if (first && LevelNumber == SwordController.GetSword().GetFeature(SwordController.Type.Double).UnlockLevel + 1)
+            if (first && SwordController.GetSword().HasFeature(SwordController.Type.Double, LevelNumber) && LevelNumber == SwordController.GetSword().GetFeature(SwordController.Type.Double).UnlockLevel + 1)
             {
                 delay = 7;
                 first = false;

@@ -1052,9 +1052,9 @@ public static class PlayerData
 				{
 					Level = N["LD"][i]["level"].AsInt;
 				}	
-				if (N["LD"][i]["player_uid"] != null)
+				if (N["LD"][i]["uid"] != null)
 				{
-					PlayerUID = (string)N["LD"][i]["player_uid"];
+					PlayerUID = (string)N["LD"][i]["uid"];
 				}	
 				if (N["LD"][i]["score"] != null)	 
 				{

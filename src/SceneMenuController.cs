@@ -29,6 +29,7 @@ public class SceneMenuController : MonoBehaviour
 	private void Awake () 
 	{		
 		facebookButton.SetActive(false);
+		SocialWrapper.btnFacebook = facebookButton;
 		
 		SetAutoQualityLevel();		
 	}

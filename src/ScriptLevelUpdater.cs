@@ -8,7 +8,7 @@ public static class ScriptLevelUpdater
 
 	#region Constants
 	
-	private const string ServerUrl = "http://levelserver.example/pns/script.php";
+	private static readonly string ServerUrl = System.Environment.GetEnvironmentVariable("LEVEL_SERVER_URL") ?? "http://levelserver.example/pns/script.php";
 	public static string ID_VER = "lvl_ver";
 	
 	#endregion

@@ -37,6 +37,11 @@ public static class SocialWrapper {
 	}
 
 	public static void Init(FacebookDialog facebookDialog) {
+		SocialWrapper.facebookDialog = facebookDialog;
+		facebookDialog.OnStatusChanged += OnFacebookDialogStatusChange;
+		if (btnFacebook != null)
+			btnFacebook.SetActive(!FB.IsLoggedIn);
+		FB.Init(onInitComplete, onHideUnity);
 	}
 	
 	static void onInitComplete() {
@@ -95,6 +100,7 @@ public static class SocialWrapper {
 		PlayerData.LoadFacebookPicture(PlayerData.uid);
 
 		PlayerData.Friends = Util.DeserializeJSONFriendsFirstNames(result.Text);
+		PlayerData.AllFriends = Util.DeserializeJSONFriendsFirstNames(result.Text, false);
 		PlayerData.LoadPlayersPictures();
 		if (GotPlayerInfoCallback != null)
 			GotPlayerInfoCallback();
@@ -103,9 +109,16 @@ public static class SocialWrapper {
 	}
 	
 	public static void Logout() {
+		FB.Logout();
+		if (LoggedOutCallback != null)
+			LoggedOutCallback();
 	}
 
 	public static void Login(ConnectLocation location) {
+		connectLocation = location;
+		isLoginClicked = true;
+		facebookDialog.wasShowed = true;
+		facebookDialog.ShowDialog(FacebookDialog.DialogType.Connecting);
 	}
 
 	static void LoginCallback(FBResult result) {
@@ -120,15 +133,19 @@ public static class SocialWrapper {
 	}
 	
 	public static void InviteFriends(string Message, string Title, string[] To = null, string[] Exclude = null) {
+		FB.AppRequest(Message, To, Exclude, Title, InviteFriendsCallback);
 	}
 
 	public static void AskLives(string Message, string Title, string[] To = null, string[] Exclude = null) {
+		FB.AppRequest(Message, To, Exclude, Title, SendRequestCallback);
 	}
 
 	public static void AskUnlock(string Message, string Title, string[] To = null, string[] Exclude = null) {
+		FB.AppRequest(Message, To, Exclude, Title, SendRequestCallback);
 	}
 
 	public static void SendRequest(string Message, string Title, string[] To = null, string[] Exclude = null) {
+		FB.AppRequest(Message, To, Exclude, Title, SendRequestCallback);
 	}
 
 	static void InviteFriendsCallback(FBResult result) {

@@ -12,6 +12,7 @@ public class Sync : MonoBehaviour
     List<SyncOP> GetDataOperations;
     List<SyncOP> PostDataOperations;
 
+    static readonly string ServerUrl = Environment.GetEnvironmentVariable("GAME_SERVER_URL") ?? "http://gamecenter.example/pizzaninja/Insert";
     bool Syncing = false;
     int NumberOfSynchronizeAttempts = 0;
 
@@ -378,7 +379,7 @@ public class Sync : MonoBehaviour
 
         Token();
 
-        string url = "http://gamecenter.example/pizzaninja/Insert";
+        string url = ServerUrl;
         bool Empty = true;
 
         WWWForm wwwForm = new WWWForm();
@@ -451,8 +452,8 @@ public class Sync : MonoBehaviour
         else
         {
             HTTP.Response MyResponse = HTTPRequest.response;
-            OnSyncSuccess(MyResponse.Text);
             OnSuccess(MyResponse.Text);
+            OnSyncSuccess(MyResponse.Text);
             GetDataOperations.Clear();
 
             Syncing = false;

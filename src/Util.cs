@@ -65,9 +65,9 @@ public static class Util
 	}
 
 	/// <summary>
-	/// The friends in friends.data who have the game installed, with their first names.
+	/// The friends in friends.data who have the game installed (or all of them), with their first names.
 	/// </summary>
-	public static List<Friend> DeserializeJSONFriendsFirstNames(string json)
+	public static List<Friend> DeserializeJSONFriendsFirstNames(string json, bool installedOnly = true)
 	{
 		List<Friend> friends = new List<Friend>();
 		Dictionary<string, object> data = Json.Deserialize(json) as Dictionary<string, object>;
@@ -82,7 +82,7 @@ public static class Util
 		{
 			Dictionary<string, object> friend = item as Dictionary<string, object>;
 			object installed;
-			if (friend == null || !friend.TryGetValue("installed", out installed) || !true.Equals(installed))
+			if (friend == null || installedOnly && (!friend.TryGetValue("installed", out installed) || !true.Equals(installed)))
 				continue;
 			friends.Add(new Friend(friend["id"].ToString(), friend.ContainsKey("first_name") ? friend["first_name"].ToString() : ""));
 		}

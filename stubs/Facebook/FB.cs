@@ -1,4 +1,4 @@
-// Stand-in for the Facebook SDK's FB (a sign-in service): no network; login reads the local player and friends from the JSON file named by FB_SETTINGS, and calls answer from it at once.
+// Stand-in for the Facebook SDK's FB (a sign-in service): no network; login reads the local player and friends from the JSON file named by FB_SETTINGS, and calls answer from it on the next frame, as the SDK's dialogs and requests answer later.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -120,11 +120,27 @@ public static class FB
 		Answer(callback, new FBResult(Json.Serialize(answer), null));
 	}
 
+	// Runs the answers on the player loop; made again after the host drops every object.
+	static MonoBehaviour runner;
+
 	static void Answer(FacebookDelegate callback, FBResult result)
 	{
 		if (result.Error != null)
 			FbDebug.Log(result.Error);
-		if (callback != null)
-			callback(result);
+		if (callback == null)
+			return;
+		if (runner == null)
+		{
+			GameObject go = new GameObject("FB");
+			UnityEngine.Object.DontDestroyOnLoad(go);
+			runner = go.AddComponent<MonoBehaviour>();
+		}
+		runner.StartCoroutine(NextFrame(callback, result));
+	}
+
+	static System.Collections.IEnumerator NextFrame(FacebookDelegate callback, FBResult result)
+	{
+		yield return null;
+		callback(result);
 	}
 }

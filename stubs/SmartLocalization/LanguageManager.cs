@@ -47,10 +47,18 @@ namespace SmartLocalization
 			return !string.IsNullOrEmpty(code) && File.Exists(LanguageFile(code));
 		}
 
-		// The two-letter code of the system's UI language; the caller checks it is supported.
+		// The code of a language file for the system's UI language (its two-letter code, or a code
+		// that starts with it, e.g. zh-CHS for zh), else the two-letter code; the caller checks it is supported.
 		public string GetSupportedSystemLanguageCode()
 		{
-			return CultureInfo.CurrentUICulture.TwoLetterISOLanguageName;
+			string code = CultureInfo.CurrentUICulture.TwoLetterISOLanguageName;
+			string dir = Path.GetDirectoryName(LanguageFile(code));
+			if (!IsLanguageSupported(code) && Directory.Exists(dir))
+			{
+				foreach (string file in Directory.GetFiles(dir, code + "-*.json"))
+					return Path.GetFileNameWithoutExtension(file);
+			}
+			return code;
 		}
 
 		public void ChangeLanguage(string code)

@@ -843,7 +843,8 @@ namespace UnityEngine
 				{
 					foreach (Component r in roots)
 					{
-						if (t.IsInstanceOfType(r))
+						// A root object is shared; the parts that the table builds under it are its own.
+						if (t.IsInstanceOfType(r) && r.transform.parentField == null)
 						{
 							return r;
 						}

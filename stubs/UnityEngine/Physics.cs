@@ -320,13 +320,23 @@ namespace UnityEngine
 						now.Add(pair);
 						if (!touching.Contains(pair))
 						{
-							a.gameObject.SendMessage("OnTriggerEnter", b, SendMessageOptions.DontRequireReceiver);
-							b.gameObject.SendMessage("OnTriggerEnter", a, SendMessageOptions.DontRequireReceiver);
+							Enter(a, bodies[i], b);
+							Enter(b, bodies[j], a);
 						}
 					}
 				}
 			}
 			touching = now;
+		}
+
+		// The message goes to the collider's object and to its rigidbody's object when that is another one.
+		static void Enter(Collider c, Rigidbody body, Collider other)
+		{
+			c.gameObject.SendMessage("OnTriggerEnter", other, SendMessageOptions.DontRequireReceiver);
+			if (body != null && body.gameObject != c.gameObject)
+			{
+				body.gameObject.SendMessage("OnTriggerEnter", other, SendMessageOptions.DontRequireReceiver);
+			}
 		}
 
 		internal static void Reset()

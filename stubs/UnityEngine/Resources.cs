@@ -22,7 +22,8 @@ namespace UnityEngine
 		public static Object[] LoadAll(string path, Type type) { return Loader.LoadAll(path, type); }
 	}
 
-	// Prefab form: { "name": …, "layer": …, "tag": …, "components": { "TypeName": { "field": value } } }.
+	// Prefab form: { "name": …, "layer": …, "tag": …, "active": …, "position": {x,y,z}, "components": { "TypeName": { "field": value } } };
+	// a field that holds an object (or one of its components) may take such a form inline: a child object of the prefab.
 	// Any other file is a TextAsset. Loaded prefabs are assets (no lifecycle) and placeholders.
 	internal static class Loader
 	{
@@ -111,11 +112,30 @@ namespace UnityEngine
 				t.text = text;
 				return t;
 			}
+			return Build(root, name, null);
+		}
+
+		// One object of a prefab; an object given inline as the value of a field is a child of the object that holds the field.
+		static GameObject Build(JsonElement root, string name, Transform parent)
+		{
 			Engine.assetDepth++;
 			GameObject go = new GameObject(name);
 			Engine.assetDepth--;
 			go.placeholder = true;
+			if (parent != null)
+			{
+				go.transform.parentField = parent;
+				parent.children.Add(go.transform);
+			}
 			JsonElement e;
+			if (root.TryGetProperty("active", out e))
+			{
+				go.activeField = e.GetBoolean();
+			}
+			if (root.TryGetProperty("position", out e))
+			{
+				go.transform.localPosition = (Vector3)Value(e, typeof(Vector3), go, "position");
+			}
 			if (root.TryGetProperty("name", out e))
 			{
 				go.name = e.GetString();
@@ -129,12 +149,17 @@ namespace UnityEngine
 				go.tag = e.GetString();
 			}
 			List<KeyValuePair<Component, JsonElement>> made = new List<KeyValuePair<Component, JsonElement>>();
+			JsonElement comps;
+			if (!root.TryGetProperty("components", out comps))
+			{
+				comps = JsonDocument.Parse("{}").RootElement;
+			}
 			foreach (JsonProperty p in comps.EnumerateObject())
 			{
 				Type t = Engine.FindType(p.Name);
 				if (t == null || !typeof(Component).IsAssignableFrom(t))
 				{
-					Debug.LogError("Resources: no component type " + p.Name + " in " + file);
+					Debug.LogError("Resources: no component type " + p.Name + " in " + name);
 					continue;
 				}
 				Component c = t == typeof(Transform) ? go.transform : (Component)Activator.CreateInstance(t, true);
@@ -146,16 +171,38 @@ namespace UnityEngine
 			}
 			foreach (KeyValuePair<Component, JsonElement> m in made)
 			{
-				SetFields(m.Key, m.Value);
+				SetFields(m.Key, m.Value, go);
 			}
 			foreach (KeyValuePair<Component, JsonElement> m in made)
 			{
 				Engine.Fill(m.Key, 0);
 			}
+			// A reference given as null stays empty: the prefab has no such object, and no blank one.
+			foreach (KeyValuePair<Component, JsonElement> m in made)
+			{
+				if (m.Value.ValueKind != JsonValueKind.Object)
+				{
+					continue;
+				}
+				foreach (JsonProperty p in m.Value.EnumerateObject())
+				{
+					FieldInfo f = p.Value.ValueKind == JsonValueKind.Null ? Engine.Fields(m.Key.GetType()).Find(x => x.Name == p.Name) : null;
+					if (f != null && typeof(Object).IsAssignableFrom(f.FieldType))
+					{
+						Object blank = (Object)f.GetValue(m.Key);
+						GameObject held = blank is Component ? ((Component)blank).gameObject : blank as GameObject;
+						if (held != null && held.transform.parentField == go.transform)
+						{
+							Engine.DestroyNow(held);
+						}
+						f.SetValue(m.Key, null);
+					}
+				}
+			}
 			return go;
 		}
 
-		static void SetFields(object target, JsonElement values)
+		static void SetFields(object target, JsonElement values, GameObject owner)
 		{
 			if (values.ValueKind != JsonValueKind.Object)
 			{
@@ -170,11 +217,11 @@ namespace UnityEngine
 					Debug.LogError("Resources: no serialized field " + p.Name + " on " + target.GetType().Name);
 					continue;
 				}
-				f.SetValue(target, Value(p.Value, f.FieldType));
+				f.SetValue(target, Value(p.Value, f.FieldType, owner, f.Name));
 			}
 		}
 
-		static object Value(JsonElement e, Type t)
+		static object Value(JsonElement e, Type t, GameObject owner, string name)
 		{
 			if (e.ValueKind == JsonValueKind.Null)
 			{
@@ -196,6 +243,11 @@ namespace UnityEngine
 			{
 				return Convert.ChangeType(e.GetDouble(), t);
 			}
+			if (typeof(Object).IsAssignableFrom(t) && e.ValueKind == JsonValueKind.Object)
+			{
+				GameObject child = Build(e, name, owner.transform);
+				return t == typeof(GameObject) || t == typeof(Object) ? child : (object)child.Find(t);
+			}
 			if (typeof(Object).IsAssignableFrom(t))
 			{
 				return Load(e.GetString(), t == typeof(Object) ? typeof(Object) : t);
@@ -206,7 +258,7 @@ namespace UnityEngine
 				List<object> items = new List<object>();
 				foreach (JsonElement x in e.EnumerateArray())
 				{
-					items.Add(Value(x, et));
+					items.Add(Value(x, et, owner, name + items.Count));
 				}
 				IList list = t.IsArray ? (IList)Array.CreateInstance(et, items.Count) : (IList)Activator.CreateInstance(t);
 				for (int i = 0; i < items.Count; i++)
@@ -223,7 +275,7 @@ namespace UnityEngine
 				return list;
 			}
 			object o = Activator.CreateInstance(t, true);
-			SetFields(o, e);
+			SetFields(o, e, owner);
 			return o;
 		}
 	}
