@@ -12,7 +12,6 @@ public class Sync : MonoBehaviour
     List<SyncOP> GetDataOperations;
     List<SyncOP> PostDataOperations;
 
-    static readonly string ServerUrl = Environment.GetEnvironmentVariable("GAME_SERVER_URL") ?? "http://gamecenter.example/pizzaninja/Insert";
     bool Syncing = false;
     int NumberOfSynchronizeAttempts = 0;
 
@@ -379,7 +378,7 @@ public class Sync : MonoBehaviour
 
         Token();
 
-        string url = ServerUrl;
+        string url = Environment.GetEnvironmentVariable("GAME_SERVER_URL") ?? "http://gamecenter.example/pizzaninja/Insert";
         bool Empty = true;
 
         WWWForm wwwForm = new WWWForm();

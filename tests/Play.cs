@@ -14,6 +14,8 @@ public static class Play
 	public static void Load(string scene)
 	{
 		Host.Reset();
+		// The audio object of a fresh process: ScriptAudio makes it once, in its static constructor.
+		typeof(ScriptAudio).TypeInitializer.Invoke(null, null);
 		Application.LoadLevel(scene);
 	}
 

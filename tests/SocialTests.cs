@@ -24,7 +24,7 @@ public class SocialTests : IDisposable
 		probe.Start();
 		port = ((IPEndPoint)probe.LocalEndpoint).Port;
 		probe.Stop();
-		Environment.SetEnvironmentVariable("GAME_SERVER_URL", "http://127.0.0.1:" + port + "/pizzaninja/Insert");
+		Environment.SetEnvironmentVariable("GAME_SERVER_URL", "http://127.0.0.1:" + port + "/Insert");
 		Environment.SetEnvironmentVariable("LEVEL_SERVER_URL", "http://127.0.0.1:" + port + "/pns/script.php");
 	}
 

@@ -46,7 +46,7 @@ public class GameServer
 	// The addresses to give the game: GAME_SERVER_URL and LEVEL_SERVER_URL.
 	public string SyncUrl
 	{
-		get { return "http://127.0.0.1:" + Port + "/pizzaninja/Insert"; }
+		get { return "http://127.0.0.1:" + Port + "/Insert"; }
 	}
 
 	public string LevelUrl

@@ -281,12 +281,10 @@ namespace UnityEngine
 				{
 					continue;
 				}
-				go.destroyed = true;
-				foreach (Component c in go.components)
+				if (!go.destroyed && go.transform.parentField == null)
 				{
-					c.destroyed = true;
+					Kill(go);
 				}
-				objects.Remove(go);
 			}
 			coroutines.Clear();
 			doomed.Clear();

@@ -37,7 +37,8 @@ namespace UnityEngine
 		// Sends OnApplicationPause(paused) to every active script.
 		public static void Pause(bool paused) { Engine.Broadcast("OnApplicationPause", paused); }
 
-		// Drops every object without messages (DontDestroyOnLoad ones too, unless keepPersistent);
+		// Destroys every object as a scene unload does, with OnDisable/OnDestroy (DontDestroyOnLoad ones
+		// too, unless keepPersistent);
 		// clock, input, coroutines, queues and errors start over; PlayerPrefs is re-read from its file.
 		public static void Reset(bool keepPersistent = false)
 		{
