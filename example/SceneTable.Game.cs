@@ -1,4 +1,3 @@
-using System.Reflection;
 using UnityEngine;
 
 public static partial class SceneTable
@@ -18,6 +17,8 @@ public static partial class SceneTable
 		Host.Bind(typeof(GameController), "playDialog", typeof(PlayDialog));
 		Host.Bind(typeof(GameController), "pauseDialog", typeof(PausedDialog));
 		Host.Bind(typeof(GameController), "noLivesDialog", typeof(NoLivesDialog), false);
+		// The tutorial cook is off until the game shows it (Escape and losing focus look at it).
+		Host.Bind(typeof(GameController), "tutorialKuchar", typeof(ScriptCook), false);
 		// One camera: items fly at depths 0 to 5000 in front of it, the blade 10 units out, one
 		// unit a pixel of the 1280 x 800 screen.
 		GameObject camera = new GameObject("Main Camera");
@@ -43,9 +44,15 @@ public static partial class SceneTable
 		Root<ScriptCountbar>();
 		Root<ScriptLifebar>();
 		Root<OrdersController>();
-		// One coins-and-lives panel and one sword panel, which the play dialog and the game share.
+		// One coins-and-lives panel, one sword panel and one friends' ranking, which the play dialog
+		// and the game share.
 		Root<PanelArea>();
 		Root<SwordPanel>();
+		Root<FriendListArea>();
+		// The sword drawn in the sword panel: one holder pair per Lives level and one without Freeze.
+		SwordIconSetter icon = Root<SwordIconSetter>();
+		Assign(icon, "HolderLeft", new GameObject[5]);
+		Assign(icon, "HolderRight", new GameObject[5]);
 		// One coin store, hidden until a panel or dialog opens it.
 		Root<BuyDialog>().gameObject.SetActive(false);
 		// The chain effect fades its sprites and plays one sound a chain level.
@@ -68,11 +75,5 @@ public static partial class SceneTable
 		Root<ScriptBonusFreedom>();
 		Root<ScriptBonusDouble>();
 		Root<ScriptBonusFrenzy>();
-	}
-
-	// A reference that the scene gives a field.
-	static void Assign(object target, string field, object value)
-	{
-		target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);
 	}
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Reflection;
 using UnityEngine;
 
 // The host's scene table: the root objects of each scene, and the concrete types of fields that
@@ -21,12 +22,18 @@ public static partial class SceneTable
 		return new GameObject(typeof(T).Name).AddComponent<T>();
 	}
 
+	// A reference that the scene gives a field.
+	static void Assign(object target, string field, object value)
+	{
+		target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);
+	}
+
 	// Dialogs and panels wait hidden in a scene until they are shown.
 	static void Hidden(Type owner, params string[] fields)
 	{
 		foreach (string field in fields)
 		{
-			Host.Bind(owner, field, owner.GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic).FieldType, false);
+			Host.Bind(owner, field, owner.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).FieldType, false);
 		}
 	}
 

@@ -348,12 +348,7 @@ public class GameController : MonoBehaviour
         else if (sender.CurrentState == Dialog.State.Off)
         {
             finalDialogResult = sender.ResultState;
-            // The Close result is stored but does not call OnChartboostFinished from here, so this
-            // handler causes no scene change for it.
-            if(sender.ResultState != Dialog.Result.Close)
-            {
-                OnChartboostFinished();
-            }
+            OnChartboostFinished();
         }
     }
 

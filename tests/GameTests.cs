@@ -38,42 +38,10 @@ public class GameTests
 		PlayerData.currentLevel = 127;
 	}
 
-	// Waits for a flying item that matches, well on screen and clear of the others (a swipe across
-	// it cuts it alone).
-	static ScriptModel Await(Func<ScriptModel, bool> match, int maxFrames = 2400)
-	{
-		ScriptModel found = null;
-		Play.Until(() => (found = LevelController.ActiveItems.Find(m => m != null && m.canSlice && match(m) && Mathf.Abs(m.transform.position.x) < 520f && Mathf.Abs(m.transform.position.y) < 300f && Alone(m))) != null, maxFrames);
-		return found;
-	}
-
-	static bool Alone(ScriptModel item)
-	{
-		return LevelController.ActiveItems.TrueForAll(m => m == null || m == item || ((Vector2)(m.transform.position - item.transform.position)).magnitude > 250f);
-	}
-
 	// Not behind a feature, which would take the blade.
 	static bool ClearOf(ScriptFeature feature, ScriptModel item)
 	{
 		return Mathf.Abs(item.transform.position.x - feature.transform.position.x) > 300f;
-	}
-
-	// A swipe of the mouse between two points of the world (one unit a screen pixel, centred).
-	static void Swipe(Vector3 from, Vector3 to)
-	{
-		Input.SetMousePosition(new Vector3(from.x + 640f, from.y + 400f, 0f));
-		Input.SetMouseButton(0, true);
-		Host.Step();
-		Input.SetMousePosition(new Vector3(to.x + 640f, to.y + 400f, 0f));
-		Host.Step();
-		Input.SetMouseButton(0, false);
-		Host.Step();
-	}
-
-	static void Cut(ScriptModel item)
-	{
-		Vector3 at = item.transform.position;
-		Swipe(at + Vector3.left * 120f, at + Vector3.right * 120f);
 	}
 
 	static int Score
@@ -113,9 +81,9 @@ public class GameTests
 	public void SwipeAcrossAnItemCutsItAndScores()
 	{
 		StartLevel(2);
-		ScriptModel item = Await(m => true);
+		ScriptModel item = Play.Await(m => true);
 
-		Cut(item);
+		Play.Cut(item);
 		Play.Frames(5);
 
 		Assert.True(item == null);
@@ -156,7 +124,7 @@ public class GameTests
 			List<ScriptModel> row = AwaitRow();
 			int before = Score;
 			int chainLevel = chain.Level;
-			Swipe(row[0].transform.position + Vector3.left * 120f, row[2].transform.position + Vector3.right * 120f);
+			Play.Swipe(row[0].transform.position + Vector3.left * 120f, row[2].transform.position + Vector3.right * 120f);
 			Play.Frames(20);
 			int critical = (int)Play.Field(game, "criticalCount") - criticals;
 			criticals += critical;
@@ -174,10 +142,10 @@ public class GameTests
 		LevelController level = StartLevel(24, SwordController.Type.Deflect);
 		DateTime lifeBack = PlayerData.lifelosttime;
 		Assert.Equal(1, level.BombDeflectCount);
-		ScriptModel bomb = Await(m => m.isBomb);
+		ScriptModel bomb = Play.Await(m => m.isBomb);
 		Vector3 flight = bomb.GetComponent<Rigidbody>().velocity;
 
-		Cut(bomb);
+		Play.Cut(bomb);
 		Play.Frames(5);
 
 		Assert.True(bomb != null);
@@ -185,9 +153,9 @@ public class GameTests
 		Assert.False(level.isLevelFinished);
 		Assert.Equal(0, level.BombDeflectCount);
 
-		ScriptModel second = Await(m => m.isBomb);
+		ScriptModel second = Play.Await(m => m.isBomb);
 		Assert.False(second.isDeflectable);
-		Cut(second);
+		Play.Cut(second);
 
 		Assert.True(level.isLevelFinished);
 		Assert.Equal(LevelController.GameOverType.BombCut, level.gameOverType);
@@ -204,10 +172,10 @@ public class GameTests
 	public void FreezeBonusSlowsTheGameForTheSwordsSecondsEvenWithoutDouble()
 	{
 		LevelController level = StartLevel(7, SwordController.Type.Freeze);
-		ScriptModel bonus = Await(m => m.BonusType == FormationItem.BonusType.Freeze, 3600);
+		ScriptModel bonus = Play.Await(m => m.BonusType == FormationItem.BonusType.Freeze, 3600);
 		float start = Time.realtimeSinceStartup;
 
-		Cut(bonus);
+		Play.Cut(bonus);
 
 		Assert.True(level.bonusFreezeEffect.gameObject.activeSelf);
 		Assert.Equal(0.5f, Time.timeScale);
@@ -226,17 +194,17 @@ public class GameTests
 	{
 		LevelController level = StartLevel(23, SwordController.Type.Double, SwordController.Type.Freedom);
 		ScriptFeature trunk = Play.Find<ScriptTrunk>();
-		Cut(Await(m => m.BonusType == FormationItem.BonusType.Double && ClearOf(trunk, m), 3600));
-		Cut(Await(m => !m.isBonus && !m.isBomb && ClearOf(trunk, m)));
+		Play.Cut(Play.Await(m => m.BonusType == FormationItem.BonusType.Double && ClearOf(trunk, m), 3600));
+		Play.Cut(Play.Await(m => !m.isBonus && !m.isBomb && ClearOf(trunk, m)));
 		Assert.True(level.bonusDoubleEffect.gameObject.activeSelf);
 		Assert.Equal(20, level.bonusDoubleEffect.Score);
 		int score = Score;
 		Play.Until(() => !level.bonusDoubleEffect.gameObject.activeSelf, 900);
 		Assert.Equal(score + 20, Score);
 
-		ScriptModel freedom = Await(m => m.BonusType == FormationItem.BonusType.Freedom && ClearOf(trunk, m), 3600);
+		ScriptModel freedom = Play.Await(m => m.BonusType == FormationItem.BonusType.Freedom && ClearOf(trunk, m), 3600);
 		int bombs = level.BombCount;
-		Cut(freedom);
+		Play.Cut(freedom);
 		Assert.True((bool)Play.Field(trunk, "Paused"));
 		Play.Until(() => !level.bonusFreedomEffect.gameObject.activeSelf, 900);
 		Assert.Equal(bombs, level.BombCount);
@@ -250,20 +218,20 @@ public class GameTests
 	{
 		LevelController level = StartLevel(7, SwordController.Type.Pumpkin, SwordController.Type.Vajce, SwordController.Type.Money);
 		int gold = PlayerData.gold;
-		Cut(Await(m => m.BonusType == FormationItem.BonusType.MoneyBag, 3000));
+		Play.Cut(Play.Await(m => m.BonusType == FormationItem.BonusType.MoneyBag, 3000));
 		Assert.Equal(gold + 50, PlayerData.gold);
 
-		ScriptModel egg = Await(m => m.BonusType == FormationItem.BonusType.DragonEgg, 3000);
+		ScriptModel egg = Play.Await(m => m.BonusType == FormationItem.BonusType.DragonEgg, 3000);
 		List<ScriptModel> before = new List<ScriptModel>(LevelController.ActiveItems);
-		Cut(egg);
+		Play.Cut(egg);
 		Play.Frames(60);
 		List<ScriptModel> wave = LevelController.ActiveItems.FindAll(m => !before.Contains(m) && Mathf.Abs(m.transform.position.x % 225f) < 0.01f);
 		Assert.Equal(new[] { -450f, -225f, 0f, 225f, 450f }, wave.ConvertAll(m => m.transform.position.x).ToArray());
 
-		ScriptModel pumpkin = Await(m => m.BonusType == FormationItem.BonusType.Pumpkin && LevelController.ActiveItems.Exists(o => o != null && !o.isBonus && o.canSlice), 3000);
+		ScriptModel pumpkin = Play.Await(m => m.BonusType == FormationItem.BonusType.Pumpkin && LevelController.ActiveItems.Exists(o => o != null && !o.isBonus && o.canSlice), 3000);
 		List<ScriptModel> field = LevelController.ActiveItems.FindAll(m => m != null && !m.isBonus && m.canSlice);
 		int score = Score;
-		Cut(pumpkin);
+		Play.Cut(pumpkin);
 		Play.Frames(10);
 		Assert.All(field, m => Assert.True(m == null));
 		Assert.True(Score >= score + 10 * (field.Count + 1));
@@ -275,21 +243,21 @@ public class GameTests
 	public void FrozenItemsLoseTheirIceFirstAndBurnedOnesScoreNothing()
 	{
 		StartLevel(38);
-		ScriptModel frozen = Await(m => m.isFreezed, 3000);
+		ScriptModel frozen = Play.Await(m => m.isFreezed, 3000);
 		int score = Score;
-		Cut(frozen);
+		Play.Cut(frozen);
 		Play.Frames(10);
 		Assert.True(frozen != null);
 		Assert.False(frozen.isFreezed);
 		Assert.Equal(score, Score);
-		Cut(frozen);
+		Play.Cut(frozen);
 		Play.Frames(5);
 		Assert.True(frozen == null);
 		Assert.Equal(score + 10, Score);
 
-		ScriptModel burned = Await(m => m.isBurned, 3000);
+		ScriptModel burned = Play.Await(m => m.isBurned, 3000);
 		score = Score;
-		Cut(burned);
+		Play.Cut(burned);
 		Play.Frames(5);
 		Assert.True(burned == null);
 		Assert.Equal(score, Score);
@@ -306,7 +274,7 @@ public class GameTests
 		ScriptModel hidden = null;
 		Play.Until(() => trunk.enabled && trunk.radius == 80f && (hidden = LevelController.ActiveItems.Find(m => m != null && !m.isBomb && Mathf.Abs(m.transform.position.x) < 60f && m.transform.position.y > -300f && m.transform.position.y < 0f)) != null, 3000);
 		Vector3 at = hidden.transform.position;
-		Swipe(at + Vector3.down * 60f, at + Vector3.up * 60f);
+		Play.Swipe(at + Vector3.down * 60f, at + Vector3.up * 60f);
 		Play.Frames(5);
 		Assert.True(hidden != null);
 		Assert.Equal(0, Score);
@@ -315,7 +283,7 @@ public class GameTests
 		ScriptHak hook = Play.Find<ScriptHak>();
 		ParticleSystem cut = (ParticleSystem)Play.Field(hook, "onCutParticle");
 		Play.Until(() => hook.transform.position.y < 200f && hook.transform.position.y > -200f, 600);
-		Swipe(hook.transform.position + Vector3.left * 100f, hook.transform.position + Vector3.right * 100f);
+		Play.Swipe(hook.transform.position + Vector3.left * 100f, hook.transform.position + Vector3.right * 100f);
 		Assert.True(cut.isPlaying);
 	}
 }

@@ -1,5 +1,7 @@
 using System;
 using System.Reflection;
+using System.Reflection.Emit;
+using System.Runtime.CompilerServices;
 using UnityEngine;
 
 // Drives the game as the host does: the example's scene table and the stand-in's player loop.
@@ -13,10 +15,24 @@ public static class Play
 	// A clean player loop with the scene loaded; the game's own statics stay as they are.
 	public static void Load(string scene)
 	{
+		// Its first run comes before the reset, so that the call below makes the only audio object.
+		RuntimeHelpers.RunClassConstructor(typeof(ScriptAudio).TypeHandle);
 		Host.Reset();
-		// The audio object of a fresh process: ScriptAudio makes it once, in its static constructor.
-		typeof(ScriptAudio).TypeInitializer.Invoke(null, null);
+		NewAudioObject();
 		Application.LoadLevel(scene);
+	}
+
+	// The audio object of a fresh process: ScriptAudio makes it once, in its static constructor,
+	// which reflection does not run a second time; a call of it from IL does.
+	static readonly Action NewAudioObject = AudioConstructor();
+
+	static Action AudioConstructor()
+	{
+		DynamicMethod method = new DynamicMethod("ScriptAudio.cctor", null, Type.EmptyTypes, typeof(ScriptAudio).Module, true);
+		ILGenerator il = method.GetILGenerator();
+		il.Emit(OpCodes.Call, typeof(ScriptAudio).TypeInitializer);
+		il.Emit(OpCodes.Ret);
+		return (Action)method.CreateDelegate(typeof(Action));
 	}
 
 	public static void Frames(int count)
@@ -35,6 +51,39 @@ public static class Play
 		}
 		if (!condition())
 			throw new TimeoutException("condition not met after " + maxFrames + " frames");
+	}
+
+	// A swipe of the mouse between two points of the game scene's world (one unit a screen pixel,
+	// centred).
+	public static void Swipe(Vector3 from, Vector3 to)
+	{
+		Input.SetMousePosition(new Vector3(from.x + 640f, from.y + 400f, 0f));
+		Input.SetMouseButton(0, true);
+		Host.Step();
+		Input.SetMousePosition(new Vector3(to.x + 640f, to.y + 400f, 0f));
+		Host.Step();
+		Input.SetMouseButton(0, false);
+		Host.Step();
+	}
+
+	public static void Cut(ScriptModel item)
+	{
+		Vector3 at = item.transform.position;
+		Swipe(at + Vector3.left * 120f, at + Vector3.right * 120f);
+	}
+
+	// Waits for a flying item that matches, well on screen and (when alone) clear of the others: a
+	// swipe across it cuts it alone.
+	public static ScriptModel Await(Func<ScriptModel, bool> match, int maxFrames = 2400, bool alone = true)
+	{
+		ScriptModel found = null;
+		Until(() => (found = LevelController.ActiveItems.Find(m => m != null && m.canSlice && match(m) && Mathf.Abs(m.transform.position.x) < 520f && Mathf.Abs(m.transform.position.y) < 300f && (!alone || Alone(m)))) != null, maxFrames);
+		return found;
+	}
+
+	static bool Alone(ScriptModel item)
+	{
+		return LevelController.ActiveItems.TrueForAll(m => m == null || m == item || ((Vector2)(m.transform.position - item.transform.position)).magnitude > 250f);
 	}
 
 	public static T Find<T>() where T : UnityEngine.Object

@@ -17,6 +17,7 @@ public class SaveTests
 		PlayerData.lifelosttime_old = lostTime;
 		PlayerData.scores.Clear();
 		PlayerData.dbStars.Clear();
+		PlayerData.stars = 0;
 		PlayerData.SetScore(1, 250);
 		PlayerData.SetScore(2, 4000);
 		PlayerData.PlayerRequests.Clear();
