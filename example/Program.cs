@@ -15,6 +15,14 @@ public static class Program
 			System.Threading.Thread.Sleep(System.Threading.Timeout.Infinite);
 		}
 		int frames = args.Length > 0 ? int.Parse(args[0]) : 600;
+		// Unless the settings name the game's servers, this run starts its own stand-in of them on
+		// 127.0.0.1, so the game reaches no other address.
+		if (Environment.GetEnvironmentVariable("GAME_SERVER_URL") == null || Environment.GetEnvironmentVariable("LEVEL_SERVER_URL") == null)
+		{
+			GameServer local = new GameServer(0);
+			Environment.SetEnvironmentVariable("GAME_SERVER_URL", Environment.GetEnvironmentVariable("GAME_SERVER_URL") ?? local.SyncUrl);
+			Environment.SetEnvironmentVariable("LEVEL_SERVER_URL", Environment.GetEnvironmentVariable("LEVEL_SERVER_URL") ?? local.LevelUrl);
+		}
 		SceneTable.Register();
 		Application.LoadLevel(SceneTable.FirstScene);
 		Host.Run(frames);

@@ -21,13 +21,11 @@ public static partial class SceneTable
 		Host.Bind(typeof(GameController), "tutorialKuchar", typeof(ScriptCook), false);
 		// One camera: items fly at depths 0 to 5000 in front of it, the blade 10 units out, one
 		// unit a pixel of the 1280 x 800 screen.
-		GameObject camera = new GameObject("Main Camera");
-		camera.tag = "MainCamera";
+		GameObject camera = MainCamera();
 		camera.transform.position = new Vector3(0f, 0f, -400f);
-		Camera lens = camera.AddComponent<Camera>();
+		Camera lens = camera.GetComponent<Camera>();
 		lens.orthographicSize = 400f;
 		lens.farClipPlane = 6000f;
-		camera.AddComponent<tk2dCamera>();
 		camera.AddComponent<ScriptShake>();
 		// One dim overlay for every dialog.
 		Root<ScriptDimm>();
@@ -49,10 +47,7 @@ public static partial class SceneTable
 		Root<PanelArea>();
 		Root<SwordPanel>();
 		Root<FriendListArea>();
-		// The sword drawn in the sword panel: one holder pair per Lives level and one without Freeze.
-		SwordIconSetter icon = Root<SwordIconSetter>();
-		Assign(icon, "HolderLeft", new GameObject[5]);
-		Assign(icon, "HolderRight", new GameObject[5]);
+		SwordIcon();
 		// One coin store, hidden until a panel or dialog opens it.
 		Root<BuyDialog>().gameObject.SetActive(false);
 		// The chain effect fades its sprites and plays one sound a chain level.

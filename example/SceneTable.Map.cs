@@ -55,10 +55,7 @@ public static partial class SceneTable
 			Assign(tiles[i], "selectorTrail", outline);
 		}
 		Assign(sword, "TreeIcons", tiles);
-		// The sword drawn in the panel: one holder pair per Lives level and one without Freeze.
-		SwordIconSetter icon = Root<SwordIconSetter>();
-		Assign(icon, "HolderLeft", new GameObject[5]);
-		Assign(icon, "HolderRight", new GameObject[5]);
+		SwordIcon();
 		Root<PlayDialog>();
 		Root<NoLivesDialog>();
 		Root<BuyDialog>();
@@ -80,10 +77,7 @@ public static partial class SceneTable
 		Root<LeaderboardDialog>();
 		// Nothing on the map hides the invite dialog: it waits hidden.
 		Root<InviteDialog>().gameObject.SetActive(false);
-		GameObject camera = new GameObject("Main Camera");
-		camera.tag = "MainCamera";
-		camera.AddComponent<Camera>();
-		camera.AddComponent<tk2dCamera>();
+		MainCamera();
 		Root<tk2dUIScrollableArea>().ContentLength = Waypoints * 100f;
 		Transform path = Root<WayPointsController>().transform;
 		for (int level = 1; level <= Waypoints; level++)

@@ -28,6 +28,24 @@ public static partial class SceneTable
 		target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);
 	}
 
+	// The camera that the game takes as Camera.main: a tk2d camera of the 1280 x 800 screen.
+	static GameObject MainCamera()
+	{
+		GameObject camera = new GameObject("Main Camera");
+		camera.tag = "MainCamera";
+		camera.AddComponent<Camera>();
+		camera.AddComponent<tk2dCamera>();
+		return camera;
+	}
+
+	// The sword drawn in the sword panel: one holder pair per Lives level and one without Freeze.
+	static void SwordIcon()
+	{
+		SwordIconSetter icon = Root<SwordIconSetter>();
+		Assign(icon, "HolderLeft", new GameObject[5]);
+		Assign(icon, "HolderRight", new GameObject[5]);
+	}
+
 	// Dialogs and panels wait hidden in a scene until they are shown.
 	static void Hidden(Type owner, params string[] fields)
 	{

@@ -25,7 +25,6 @@ public class CoinsScript : MonoBehaviour
 	private const float FlightTime = 0.6f;
 	private const float Interval = 0.05f;
 
-	private Type type;
 	private State state = State.None;
 	private Vector3 startPosition;
 	private Vector3 endPosition;
@@ -34,11 +33,10 @@ public class CoinsScript : MonoBehaviour
 
 	/// <summary>
 	/// Adding flies the icons from where this object was created to end; spending flies them back
-	/// out of end.
+	/// out of end. The type chooses only the icons' art.
 	/// </summary>
 	public void Init(Type type, bool add, Vector3 end, int count)
 	{
-		this.type = type;
 		this.count = count;
 		startPosition = add ? transform.position : end;
 		endPosition = add ? end : transform.position;

@@ -55,8 +55,6 @@ public class LevelCompletedDialog : Dialog
 
 	private List<RewardType> rewards = new List<RewardType>();
 	private int shownRewards;
-	private bool scoreBelowTopFriend;
-	private bool firstCompletion;
 
 	/// <summary>
 	/// True from Init until every reward is shown; a tap or Escape meanwhile calls SkipAnimation.
@@ -73,10 +71,11 @@ public class LevelCompletedDialog : Dialog
 		rewardValues[(int)type] = value;
 	}
 
+	/// <summary>
+	/// The flags choose only the dialog's art, which is not drawn here.
+	/// </summary>
 	public void Init(bool scoreBelowTopFriend, bool firstCompletion)
 	{
-		this.scoreBelowTopFriend = scoreBelowTopFriend;
-		this.firstCompletion = firstCompletion;
 		rewards.Clear();
 		shownRewards = 0;
 		isFinalAnim = true;

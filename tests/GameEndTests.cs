@@ -20,46 +20,6 @@ public class GameEndTests : IDisposable
 		PlayerData.total_scores = 0;
 	}
 
-	// Loads level n as a player who has reached level `reached` (a score of 10 in each level
-	// before it), with a sword of these abilities (level 1 each), and no items or blades of an
-	// earlier run.
-	static LevelController Load(int level, int reached, params SwordController.Type[] abilities)
-	{
-		SwordController.GetSword().myFeatures.Clear();
-		foreach (SwordController.Type ability in abilities)
-		{
-			SwordController.GetSword().AddFeature(SwordController.FindFeatureOfType(ability), false);
-		}
-		LevelController.ActiveItems.Clear();
-		Play.SetStatic(typeof(ScriptBlade), "activeBlades", new List<ScriptBlade>());
-		ScriptScorebar.ScorePerItem = 10;
-		PlayerData.scores.Clear();
-		PlayerData.dbStars.Clear();
-		for (int i = 1; i < reached; i++)
-		{
-			PlayerData.scores.Add(10);
-			PlayerData.dbStars.Add(1);
-		}
-		PlayerData.currentLevel = reached;
-		PlayerPrefs.SetInt("level", level);
-		Play.Load("sceneGame");
-		return LevelController.SINGLETON;
-	}
-
-	// A level the player has passed (no tutorial), once the GO text has gone and the waves are
-	// thrown.
-	static LevelController Start(int level, params SwordController.Type[] abilities)
-	{
-		Load(level, 127, abilities);
-		Play.Until(() => !LevelController.SINGLETON.isPausedFormations, 300);
-		return LevelController.SINGLETON;
-	}
-
-	static T Field<T>(object target, string name)
-	{
-		return (T)Play.Field(target, name);
-	}
-
 	static GameController Game
 	{
 		get { return Play.Find<GameController>(); }
@@ -77,14 +37,14 @@ public class GameEndTests : IDisposable
 	// Cuts nothing until the level ends in its failed dialog.
 	static ExpiredDialog AwaitFailed()
 	{
-		ExpiredDialog failed = Field<ExpiredDialog>(Game, "expiredDialog");
+		ExpiredDialog failed = Play.Field<ExpiredDialog>(Game, "expiredDialog");
 		Play.Until(() => failed.gameObject.activeSelf && failed.CurrentState == Dialog.State.On, 6000);
 		return failed;
 	}
 
 	static LevelCompletedDialog AwaitCompleted()
 	{
-		LevelCompletedDialog completed = Field<LevelCompletedDialog>(Game, "levelCompletedDialog");
+		LevelCompletedDialog completed = Play.Field<LevelCompletedDialog>(Game, "levelCompletedDialog");
 		Play.Until(() => completed.gameObject.activeSelf && completed.CurrentState == Dialog.State.On, 6000);
 		return completed;
 	}
@@ -101,7 +61,7 @@ public class GameEndTests : IDisposable
 	static string DismissCook(ScriptCook cook)
 	{
 		Play.Until(() => cook.gameObject.activeSelf && cook.CurrentState == ScriptCook.State.On, 600);
-		string said = Field<LocalizedTextMesh>(cook, "textMesh").Text;
+		string said = Play.Field<LocalizedTextMesh>(cook, "textMesh").Text;
 		Play.Click(cook, "HideCook");
 		return said;
 	}
@@ -111,7 +71,7 @@ public class GameEndTests : IDisposable
 	[Fact]
 	public void CutIngredientsFillTheOrderAndAWrongFruitResetsIt()
 	{
-		LevelController level = Start(12);
+		LevelController level = Play.StartLevel(12);
 		ScriptOrder card = level.OrderBar.CurrentOrder;
 		int wanted = card.TotalCount;
 
@@ -123,8 +83,8 @@ public class GameEndTests : IDisposable
 		Play.Swipe(fruit + Vector3.down * 60f, fruit + Vector3.up * 60f);
 		Assert.True(level.isPausedFormations);
 		Assert.Empty(LevelController.ActiveItems);
-		Assert.Equal(1, Field<int>(Game, "wrongHits"));
-		ScriptCook trash = Field<ScriptCook>(level.OrderBar, "cook");
+		Assert.Equal(1, Play.Field<int>(Game, "wrongHits"));
+		ScriptCook trash = Play.Field<ScriptCook>(level.OrderBar, "cook");
 		Play.Until(() => trash.CookType == ScriptCook.Type.Trash && trash.CurrentState == ScriptCook.State.On, 600);
 		Assert.False(level.isPausedFormations);
 		Play.Until(() => card.Count == wanted, 120);
@@ -136,12 +96,12 @@ public class GameEndTests : IDisposable
 	[Fact]
 	public void AMissedItemCostsALifeUnlessTheBubbleSavesIt()
 	{
-		LevelController level = Start(10);
+		LevelController level = Play.StartLevel(10);
 		Assert.Equal(3, level.Lifebar.Lives);
 		Play.Until(() => level.Lifebar.Lives < 3, 1200);
 		Assert.Equal(2, level.Lifebar.Lives);
 
-		level = Start(10, SwordController.Type.Bubble);
+		level = Play.StartLevel(10, SwordController.Type.Bubble);
 		// The chance is read at each miss.
 		SwordController.GetSword().UpgradeFeature(SwordController.Type.Bubble, false);
 		SwordController.GetSword().UpgradeFeature(SwordController.Type.Bubble, false);
@@ -158,7 +118,7 @@ public class GameEndTests : IDisposable
 	[Fact]
 	public void LevelPlayedToItsTargetEndsInTheBonusWaveThenSavesItsScore()
 	{
-		LevelController level = Load(9, 9);
+		LevelController level = Play.Level(9, 9);
 		Play.Until(() => !level.isPausedFormations, 300);
 		CutToTarget(level);
 		int left = level.Countbar.LevelCount;
@@ -168,15 +128,15 @@ public class GameEndTests : IDisposable
 		LevelCompletedDialog completed = AwaitCompleted();
 		int score = level.ScoreBar.Score;
 		Assert.Equal(0, level.Countbar.LevelCount);
-		Assert.Equal(left, Field<int>(Game, "bonusIngredinetsCount"));
-		Assert.NotEmpty(Field<List<LevelCompletedDialog.RewardType>>(completed, "rewards"));
+		Assert.Equal(left, Play.Field<int>(Game, "bonusIngredinetsCount"));
+		Assert.NotEmpty(Play.Field<List<LevelCompletedDialog.RewardType>>(completed, "rewards"));
 		Assert.True(completed.GetTotalReward() > 0);
 		Assert.Equal(9, PlayerData.scores.Count);
 		Assert.Equal(score, PlayerData.scores[8]);
 		Assert.Equal(Common.getStars(9, score), PlayerData.dbStars[8]);
-		FriendListArea ranking = Field<FriendListArea>(Game, "friendListArea");
-		FriendListAreaPlayer me = Field<FriendListAreaPlayer>(ranking, "PlayerObject");
-		List<FriendListAreaPlayer> rows = Field<List<FriendListAreaPlayer>>(ranking, "Players");
+		FriendListArea ranking = Play.Field<FriendListArea>(Game, "friendListArea");
+		FriendListAreaPlayer me = Play.Field<FriendListAreaPlayer>(ranking, "PlayerObject");
+		List<FriendListAreaPlayer> rows = Play.Field<List<FriendListAreaPlayer>>(ranking, "Players");
 		Assert.Equal(score, me.iScore);
 		Assert.Equal(1 + rows.FindAll(p => p != me && p.iScore >= score).Count, me.iPosition);
 		Assert.True(me.iPosition < rows.Count);
@@ -198,13 +158,13 @@ public class GameEndTests : IDisposable
 	{
 		PlayerData.lifelosttime = DateTime.Now;
 		PlayerData.RemoveLifeBefore(number);
-		Start(number);
+		Play.StartLevel(number);
 
 		ExpiredDialog failed = AwaitFailed();
-		Assert.Equal(reason, Field<ExpiredDialog.DialogType>(failed, "dialogType"));
-		ExpiredDialogContent shown = Field<ExpiredDialogContent>(failed, content);
+		Assert.Equal(reason, Play.Field<ExpiredDialog.DialogType>(failed, "dialogType"));
+		ExpiredDialogContent shown = Play.Field<ExpiredDialogContent>(failed, content);
 		Assert.True(shown.gameObject.activeSelf);
-		Assert.Equal(target, Field<EasyFontTextMesh>(shown, "targetValue").Text);
+		Assert.Equal(target, Play.Field<EasyFontTextMesh>(shown, "targetValue").Text);
 		ReloadSave();
 		Assert.Equal(4, PlayerData.Lives);
 	}
@@ -217,21 +177,21 @@ public class GameEndTests : IDisposable
 	{
 		PlayerPrefs.SetInt("isMusic", 1);
 		PlayerPrefs.SetInt("isSounds", 1);
-		LevelController level = Start(2);
-		PausedDialog paused = Field<PausedDialog>(Game, "pauseDialog");
+		LevelController level = Play.StartLevel(2);
+		PausedDialog paused = Play.Field<PausedDialog>(Game, "pauseDialog");
 		Play.Await(m => true);
 
 		Play.Press(KeyCode.Escape);
 		Play.Until(() => paused.CurrentState == Dialog.State.On, 60);
 		Assert.Equal(0f, Time.timeScale);
-		Assert.True(Field<bool>(Game, "disableBlades"));
+		Assert.True(Play.Field<bool>(Game, "disableBlades"));
 		ScriptModel item = LevelController.ActiveItems[0];
 		Vector3 at = item.transform.position;
 		Play.Frames(10);
 		Assert.Equal(at, item.transform.position);
 		foreach (string toggle in new[] { "Music", "Sounds" })
 		{
-			tk2dUIToggleButton button = Field<tk2dUIToggleButton>(paused, "button" + toggle);
+			tk2dUIToggleButton button = Play.Field<tk2dUIToggleButton>(paused, "button" + toggle);
 			Assert.True(button.IsOn);
 			button.IsOn = false;
 			Play.Click(paused, "OnToogle" + toggle, button);
@@ -244,7 +204,7 @@ public class GameEndTests : IDisposable
 		Play.Click(paused, "OnClosePressed");
 		Play.Until(() => paused.CurrentState == Dialog.State.Off, 60);
 		Assert.Equal(1f, Time.timeScale);
-		Assert.False(Field<bool>(Game, "disableBlades"));
+		Assert.False(Play.Field<bool>(Game, "disableBlades"));
 		Play.Frames(1);
 		Assert.NotEqual(at, item.transform.position);
 
@@ -270,12 +230,12 @@ public class GameEndTests : IDisposable
 		Dialog end;
 		if (lost)
 		{
-			Start(10);
+			Play.StartLevel(10);
 			end = AwaitFailed();
 		}
 		else
 		{
-			CutToTarget(Start(1));
+			CutToTarget(Play.StartLevel(1));
 			end = AwaitCompleted();
 		}
 
@@ -283,7 +243,7 @@ public class GameEndTests : IDisposable
 		Play.Click(end, button);
 		if (scene == "sceneGame")
 		{
-			PlayDialog play = Field<PlayDialog>(Game, "playDialog");
+			PlayDialog play = Play.Field<PlayDialog>(Game, "playDialog");
 			Play.Until(() => play.CurrentState == Dialog.State.On, 120);
 			Play.Click(play, "onPlayPressed");
 		}
@@ -306,15 +266,15 @@ public class GameEndTests : IDisposable
 	[InlineData(8, "TutorialGame.DontSlice2")]
 	public void TheReachedLevelShowsItsCookTipAndItsHint(int number, string hint)
 	{
-		LevelController level = Load(number, number, number == 7 ? new[] { SwordController.Type.Double } : new SwordController.Type[0]);
-		ScriptCook cook = Field<ScriptCook>(Game, "tutorialKuchar");
+		LevelController level = Play.Level(number, number, number == 7 ? new[] { SwordController.Type.Double } : new SwordController.Type[0]);
+		ScriptCook cook = Play.Field<ScriptCook>(Game, "tutorialKuchar");
 		Tutorial tip = TutorialController.tutorialGame.Find(t => t.Level == number);
 		if (tip != null)
 		{
 			Assert.Equal(tip.Text, DismissCook(cook));
 		}
-		PopupDialog popup = Field<PopupDialog>(Game, "popupDialog");
-		LocalizedTextMesh text = Field<LocalizedTextMesh>(popup, "localizedTextMesh");
+		PopupDialog popup = Play.Field<PopupDialog>(Game, "popupDialog");
+		LocalizedTextMesh text = Play.Field<LocalizedTextMesh>(popup, "localizedTextMesh");
 		Play.Until(() => popup.gameObject.activeSelf && text.Text == LanguageManager.Instance.GetTextValue(hint), 1200);
 
 		ScriptTutorialHand hand = Play.Find<ScriptTutorialHand>();
@@ -331,7 +291,7 @@ public class GameEndTests : IDisposable
 		Assert.All(LevelController.ActiveItems, m => Assert.True(m.GetComponent<Rigidbody>().isKinematic));
 		if (number == 7)
 		{
-			Assert.All(LevelController.ActiveItems, m => Assert.Equal(m == hinted, Field<GameObject>(m, "normalModel").GetComponent<Collider>().enabled));
+			Assert.All(LevelController.ActiveItems, m => Assert.Equal(m == hinted, Play.Field<GameObject>(m, "normalModel").GetComponent<Collider>().enabled));
 		}
 		Play.Cut(hinted);
 		Play.Frames(5);

@@ -7,37 +7,6 @@ using Xunit;
 // loop; the blade is moved with the mouse as a player swipes.
 public class GameTests
 {
-	// Starts level n as a player who has passed it (no tutorial), with a sword of these abilities
-	// (level 1 each); returns once the GO text has gone and the waves are thrown.
-	static LevelController StartLevel(int level, params SwordController.Type[] abilities)
-	{
-		Fresh();
-		foreach (SwordController.Type ability in abilities)
-		{
-			SwordController.GetSword().AddFeature(SwordController.FindFeatureOfType(ability), false);
-		}
-		PlayerPrefs.SetInt("level", level);
-		Play.Load("sceneGame");
-		Play.Until(() => !LevelController.SINGLETON.isPausedFormations, 300);
-		return LevelController.SINGLETON;
-	}
-
-	// The game's statics that outlive a scene: no items or blades of an earlier run, full score per
-	// item, a player who has passed every level (no tutorial), a sword without abilities.
-	static void Fresh()
-	{
-		SwordController.GetSword().myFeatures.Clear();
-		LevelController.ActiveItems.Clear();
-		Play.SetStatic(typeof(ScriptBlade), "activeBlades", new List<ScriptBlade>());
-		ScriptScorebar.ScorePerItem = 10;
-		PlayerData.scores.Clear();
-		for (int level = 1; level <= 126; level++)
-		{
-			PlayerData.scores.Add(10);
-		}
-		PlayerData.currentLevel = 127;
-	}
-
 	// Not behind a feature, which would take the blade.
 	static bool ClearOf(ScriptFeature feature, ScriptModel item)
 	{
@@ -57,10 +26,7 @@ public class GameTests
 		var modes = new[] { (2, LevelController.ModeType.Count), (3, LevelController.ModeType.Target), (4, LevelController.ModeType.OrderByCount), (10, LevelController.ModeType.LivesByCount) };
 		foreach (var (number, mode) in modes)
 		{
-			Fresh();
-			PlayerPrefs.SetInt("level", number);
-			Play.Load("sceneGame");
-			LevelController level = LevelController.SINGLETON;
+			LevelController level = Play.Level(number, 127);
 			Assert.Equal(number, level.LevelNumber);
 			Assert.Equal(mode, level.LevelMode);
 			Play.Until(() => Play.Find<ScriptText>() != null);
@@ -80,7 +46,7 @@ public class GameTests
 	[Fact]
 	public void SwipeAcrossAnItemCutsItAndScores()
 	{
-		StartLevel(2);
+		Play.StartLevel(2);
 		ScriptModel item = Play.Await(m => true);
 
 		Play.Cut(item);
@@ -115,7 +81,7 @@ public class GameTests
 	[Fact]
 	public void CombosScoreExtraAndBuildAChainAndCriticalsAddTheSwordsValue()
 	{
-		StartLevel(3, SwordController.Type.Combo, SwordController.Type.Critical);
+		Play.StartLevel(3, SwordController.Type.Combo, SwordController.Type.Critical);
 		GameController game = Play.Find<GameController>();
 		ScriptBlitzEffect chain = Play.Find<ScriptBlitzEffect>();
 		int criticals = 0;
@@ -139,7 +105,7 @@ public class GameTests
 	[Fact]
 	public void ACutBombEndsTheLevelUnlessTheDeflectAbilityKnocksItAway()
 	{
-		LevelController level = StartLevel(24, SwordController.Type.Deflect);
+		LevelController level = Play.StartLevel(24, SwordController.Type.Deflect);
 		DateTime lifeBack = PlayerData.lifelosttime;
 		Assert.Equal(1, level.BombDeflectCount);
 		ScriptModel bomb = Play.Await(m => m.isBomb);
@@ -171,7 +137,7 @@ public class GameTests
 	[Fact]
 	public void FreezeBonusSlowsTheGameForTheSwordsSecondsEvenWithoutDouble()
 	{
-		LevelController level = StartLevel(7, SwordController.Type.Freeze);
+		LevelController level = Play.StartLevel(7, SwordController.Type.Freeze);
 		ScriptModel bonus = Play.Await(m => m.BonusType == FormationItem.BonusType.Freeze, 3600);
 		float start = Time.realtimeSinceStartup;
 
@@ -192,7 +158,7 @@ public class GameTests
 	[Fact]
 	public void DoubleAddsTheScoreAgainAndFreedomStopsFeaturesAndBombs()
 	{
-		LevelController level = StartLevel(23, SwordController.Type.Double, SwordController.Type.Freedom);
+		LevelController level = Play.StartLevel(23, SwordController.Type.Double, SwordController.Type.Freedom);
 		ScriptFeature trunk = Play.Find<ScriptTrunk>();
 		Play.Cut(Play.Await(m => m.BonusType == FormationItem.BonusType.Double && ClearOf(trunk, m), 3600));
 		Play.Cut(Play.Await(m => !m.isBonus && !m.isBomb && ClearOf(trunk, m)));
@@ -216,7 +182,7 @@ public class GameTests
 	[Fact]
 	public void MoneyBagPaysDragonEggThrowsAWaveAndPumpkinCutsEverything()
 	{
-		LevelController level = StartLevel(7, SwordController.Type.Pumpkin, SwordController.Type.Vajce, SwordController.Type.Money);
+		LevelController level = Play.StartLevel(7, SwordController.Type.Pumpkin, SwordController.Type.Vajce, SwordController.Type.Money);
 		int gold = PlayerData.gold;
 		Play.Cut(Play.Await(m => m.BonusType == FormationItem.BonusType.MoneyBag, 3000));
 		Assert.Equal(gold + 50, PlayerData.gold);
@@ -242,7 +208,7 @@ public class GameTests
 	[Fact]
 	public void FrozenItemsLoseTheirIceFirstAndBurnedOnesScoreNothing()
 	{
-		StartLevel(38);
+		Play.StartLevel(38);
 		ScriptModel frozen = Play.Await(m => m.isFreezed, 3000);
 		int score = Score;
 		Play.Cut(frozen);
@@ -269,7 +235,7 @@ public class GameTests
 	[Fact]
 	public void TrunkShieldsTheItemsBehindItAndTheHookTakesTheBlade()
 	{
-		StartLevel(23);
+		Play.StartLevel(23);
 		CapsuleCollider trunk = Play.Find<ScriptTrunk>().GetComponent<CapsuleCollider>();
 		ScriptModel hidden = null;
 		Play.Until(() => trunk.enabled && trunk.radius == 80f && (hidden = LevelController.ActiveItems.Find(m => m != null && !m.isBomb && Mathf.Abs(m.transform.position.x) < 60f && m.transform.position.y > -300f && m.transform.position.y < 0f)) != null, 3000);
@@ -279,7 +245,7 @@ public class GameTests
 		Assert.True(hidden != null);
 		Assert.Equal(0, Score);
 
-		StartLevel(56);
+		Play.StartLevel(56);
 		ScriptHak hook = Play.Find<ScriptHak>();
 		ParticleSystem cut = (ParticleSystem)Play.Field(hook, "onCutParticle");
 		Play.Until(() => hook.transform.position.y < 200f && hook.transform.position.y > -200f, 600);

@@ -12,14 +12,7 @@ public class MapTests
 	// given gold, no sword abilities and every map tutorial seen.
 	static void Player(int cleared, int current, int gold = 0)
 	{
-		PlayerData.scores.Clear();
-		PlayerData.dbStars.Clear();
-		for (int i = 0; i < cleared; i++)
-		{
-			PlayerData.scores.Add(10);
-			PlayerData.dbStars.Add(1);
-		}
-		PlayerData.currentLevel = current;
+		Play.Progress(cleared, current);
 		PlayerData.gold = gold;
 		PlayerData.lifelosttime = DateTime.Now;
 		PlayerData.lifelosttime_old = DateTime.Now;
@@ -50,7 +43,7 @@ public class MapTests
 
 	T Part<T>(string field)
 	{
-		return (T)Play.Field(map, field);
+		return Play.Field<T>(map, field);
 	}
 
 	WayPointAttribs Point(int level)
@@ -68,11 +61,6 @@ public class MapTests
 	static SimpleJSON.JSONNode Saved()
 	{
 		return SimpleJSON.JSONNode.Parse(Common.Decrypt(File.ReadAllText(Path.Combine(Application.persistentDataPath, "save.data")), "SAVE_DATA_KEY"));
-	}
-
-	static T Get<T>(object target, string field)
-	{
-		return (T)Play.Field(target, field);
 	}
 
 	// P1: back from a cleared level the player stands on it, walks on to the next level and, with
@@ -94,7 +82,7 @@ public class MapTests
 		Assert.Equal(Point(6).PlayerPosition.transform.position, player.transform.position);
 		Assert.Equal(WayPointAttribs.PointState.Complete, Point(5).State);
 		Assert.Equal(WayPointAttribs.PointState.Active, Point(6).State);
-		Assert.Equal(6, Get<int>(play, "level"));
+		Assert.Equal(6, Play.Field<int>(play, "level"));
 		Assert.Equal(6, PlayerPrefs.GetInt("level"));
 		Assert.Equal(0, PlayerPrefs.GetInt("try_charge"));
 	}
@@ -110,11 +98,11 @@ public class MapTests
 		Tap(2);
 		Play.Until(() => play.CurrentState == Dialog.State.On, 60);
 		Assert.Equal(2, PlayerPrefs.GetInt("level"));
-		Assert.Equal("score_icon", Get<tk2dSprite>(play, "SpriteIcon").spriteName);
-		Assert.Contains(ScriptLevelUpdater.GetLevel(2).ScoreTarget.ToString(), Get<SmartLocalization.Editor.LocalizedTextMesh>(play, "TxtLevelDesc").Text);
-		FriendListArea ranking = Get<FriendListArea>(play, "LevelFriendsListScrollableArea");
-		Assert.Equal(4, Get<System.Collections.Generic.List<FriendListAreaPlayer>>(ranking, "Players").Count);
-		Assert.Equal(4, Get<FriendListAreaPlayer>(ranking, "PlayerObject").iPosition);
+		Assert.Equal("score_icon", Play.Field<tk2dSprite>(play, "SpriteIcon").spriteName);
+		Assert.Contains(ScriptLevelUpdater.GetLevel(2).ScoreTarget.ToString(), Play.Field<SmartLocalization.Editor.LocalizedTextMesh>(play, "TxtLevelDesc").Text);
+		FriendListArea ranking = Play.Field<FriendListArea>(play, "LevelFriendsListScrollableArea");
+		Assert.Equal(4, Play.Field<System.Collections.Generic.List<FriendListAreaPlayer>>(ranking, "Players").Count);
+		Assert.Equal(4, Play.Field<FriendListAreaPlayer>(ranking, "PlayerObject").iPosition);
 
 		play.onXPressed();
 		Play.Until(() => play.CurrentState == Dialog.State.Off, 60);
@@ -161,8 +149,8 @@ public class MapTests
 		Play.Until(() => play.CurrentState == Dialog.State.On, 60);
 		Play.Click(play, "onInfoPressed");
 		Play.Until(() => info.CurrentState == Dialog.State.On, 120);
-		Assert.Equal("orders_icon", Get<tk2dSprite>(info, "Icon").spriteName);
-		Assert.Equal(SmartLocalization.LanguageManager.Instance.GetTextValue("DialogInfoLevel.Title.Orders"), Get<SmartLocalization.Editor.LocalizedTextMesh>(info, "Title").Text);
+		Assert.Equal("orders_icon", Play.Field<tk2dSprite>(info, "Icon").spriteName);
+		Assert.Equal(SmartLocalization.LanguageManager.Instance.GetTextValue("DialogInfoLevel.Title.Orders"), Play.Field<SmartLocalization.Editor.LocalizedTextMesh>(info, "Title").Text);
 
 		info.OnClosePressed();
 		Play.Until(() => play.CurrentState == Dialog.State.On, 120);
@@ -258,7 +246,7 @@ public class MapTests
 
 	static FeatureSetter Tile(SwordPanel panel, SwordController.Type type)
 	{
-		return Array.Find(Get<FeatureSetter[]>(panel, "TreeIcons"), t => t.GetFeature() != null && t.GetFeature().Type == type);
+		return Array.Find(Play.Field<FeatureSetter[]>(panel, "TreeIcons"), t => t.GetFeature() != null && t.GetFeature().Type == type);
 	}
 
 	// P7: the sword panel sells the first star of an ability and then its upgrade for coins; the
@@ -270,7 +258,7 @@ public class MapTests
 		Enter();
 		Assert.Equal(1, PlayerPrefs.GetInt("not_swordIconMap"));
 		SwordPanel panel = Part<SwordPanel>("PanelSword");
-		GameObject blocker = Get<GameObject>(panel, "InputBlocker");
+		GameObject blocker = Play.Field<GameObject>(panel, "InputBlocker");
 		Play.Click(map, "ShowSwordPanel");
 		Play.Until(() => panel.CurrentState == SwordPanel.State.On, 60);
 		Play.Click(panel, "OnTreeItemClick", Tile(panel, SwordController.Type.Double).transform.FindChild("Button").GetComponent<tk2dUIItem>());
@@ -305,11 +293,11 @@ public class MapTests
 		Play.Click(map, "ShowPizzaMenuDialog");
 		Play.Until(() => pizzeria.CurrentState == Dialog.State.On, 60);
 		// Four recipes below level 14 and the next one locked.
-		Assert.Equal(5, Get<GameObject>(pizzeria, "PizzaContainer").transform.childCount);
-		Assert.True(Get<GameObject>(pizzeria, "BottomOpenPending").activeSelf);
+		Assert.Equal(5, Play.Field<GameObject>(pizzeria, "PizzaContainer").transform.childCount);
+		Assert.True(Play.Field<GameObject>(pizzeria, "BottomOpenPending").activeSelf);
 
 		Play.Click(pizzeria, "OnButtonOpenClicked");
-		EasyFontTextMesh progress = Get<EasyFontTextMesh>(pizzeria, "TextActualProgress");
+		EasyFontTextMesh progress = Play.Field<EasyFontTextMesh>(pizzeria, "TextActualProgress");
 		Play.Until(() => progress.Text == "600/2880", 300);
 		PizzaMenuController.LastClaimTime = DateTime.UtcNow.AddHours(-100);
 		Play.Frames(1);
@@ -332,8 +320,8 @@ public class MapTests
 		PlayerData.lifelosttime = DateTime.Now.AddSeconds(2 * 600 - 5);
 		Enter();
 		PanelArea panel = Part<PanelArea>("PanelGoldLives");
-		EasyFontTextMesh lives = Get<EasyFontTextMesh>(panel, "LivesTextMesh");
-		SmartLocalization.Editor.LocalizedTextMesh countdown = Get<SmartLocalization.Editor.LocalizedTextMesh>(panel, "LivesTime");
+		EasyFontTextMesh lives = Play.Field<EasyFontTextMesh>(panel, "LivesTextMesh");
+		SmartLocalization.Editor.LocalizedTextMesh countdown = Play.Field<SmartLocalization.Editor.LocalizedTextMesh>(panel, "LivesTime");
 		Play.Frames(1);
 		Assert.Equal("3", lives.Text);
 		Assert.Matches("^09:5[0-9]$", countdown.Text);

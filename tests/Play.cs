@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Reflection;
 using System.Reflection.Emit;
 using System.Runtime.CompilerServices;
@@ -33,6 +34,47 @@ public static class Play
 		il.Emit(OpCodes.Call, typeof(ScriptAudio).TypeInitializer);
 		il.Emit(OpCodes.Ret);
 		return (Action)method.CreateDelegate(typeof(Action));
+	}
+
+	// A player who has cleared `cleared` levels (a score of 10 and a star each) and stands on
+	// level `current`.
+	public static void Progress(int cleared, int current)
+	{
+		PlayerData.scores.Clear();
+		PlayerData.dbStars.Clear();
+		for (int i = 0; i < cleared; i++)
+		{
+			PlayerData.scores.Add(10);
+			PlayerData.dbStars.Add(1);
+		}
+		PlayerData.currentLevel = current;
+	}
+
+	// Loads level n of the game scene as a player who has reached level `reached`, with a sword of
+	// these abilities (level 1 each), full score per item and no items or blades of an earlier run.
+	public static LevelController Level(int level, int reached, params SwordController.Type[] abilities)
+	{
+		SwordController.GetSword().myFeatures.Clear();
+		foreach (SwordController.Type ability in abilities)
+		{
+			SwordController.GetSword().AddFeature(SwordController.FindFeatureOfType(ability), false);
+		}
+		LevelController.ActiveItems.Clear();
+		SetStatic(typeof(ScriptBlade), "activeBlades", new List<ScriptBlade>());
+		ScriptScorebar.ScorePerItem = 10;
+		Progress(reached - 1, reached);
+		PlayerPrefs.SetInt("level", level);
+		Load("sceneGame");
+		return LevelController.SINGLETON;
+	}
+
+	// A level the player has passed (no tutorial), once the GO text has gone and the waves are
+	// thrown.
+	public static LevelController StartLevel(int level, params SwordController.Type[] abilities)
+	{
+		Level(level, 127, abilities);
+		Until(() => !LevelController.SINGLETON.isPausedFormations, 300);
+		return LevelController.SINGLETON;
 	}
 
 	public static void Frames(int count)
@@ -108,6 +150,11 @@ public static class Play
 	public static object Field(object target, string name)
 	{
 		return Member(target.GetType(), name).GetValue(target);
+	}
+
+	public static T Field<T>(object target, string name)
+	{
+		return (T)Field(target, name);
 	}
 
 	public static void SetStatic(Type type, string name, object value)

@@ -25,7 +25,7 @@ public class SocialTests : IDisposable
 		port = ((IPEndPoint)probe.LocalEndpoint).Port;
 		probe.Stop();
 		Environment.SetEnvironmentVariable("GAME_SERVER_URL", "http://127.0.0.1:" + port + "/Insert");
-		Environment.SetEnvironmentVariable("LEVEL_SERVER_URL", "http://127.0.0.1:" + port + "/pns/script.php");
+		Environment.SetEnvironmentVariable("LEVEL_SERVER_URL", "http://127.0.0.1:" + port + "/script.php");
 	}
 
 	static GameServer Server()

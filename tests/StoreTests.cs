@@ -5,14 +5,8 @@ using Xunit;
 
 public class StoreTests
 {
-	// Scenes of earlier tests are dropped without OnDestroy/OnDisable, so their handlers would
-	// still hang on the services' static events.
 	static void LoadMap()
 	{
-		foreach (string e in new[] { "onBillerReady", "onPurchaseCompleteEvent", "onPurchaseFailed", "onPurchaseCancelled" })
-			Play.SetStatic(typeof(Unibiller), e, null);
-		Play.SetStatic(typeof(GooglePlayServices), "OnConnectionSuccess", null);
-		Play.SetStatic(typeof(GooglePlayServices), "OnConnectionFailed", null);
 		Play.Load("sceneMap");
 		Play.Frames(3);
 	}

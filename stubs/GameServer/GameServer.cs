@@ -51,7 +51,7 @@ public class GameServer
 
 	public string LevelUrl
 	{
-		get { return "http://127.0.0.1:" + Port + "/pns/script.php"; }
+		get { return "http://127.0.0.1:" + Port + "/script.php"; }
 	}
 
 	// Port 0 takes a free one.

@@ -36,31 +36,23 @@ public static class Unibiller
 			onBillerReady(Initialised ? UnibillState.SUCCESS : UnibillState.CRITICAL_ERROR);
 	}
 
-	// Items as a JSON array, or an object whose property names are the ids.
+	// Items as a JSON array of { "id", "name", "price" }.
 	static List<PurchasableItem> ReadInventory(string json)
 	{
 		List<PurchasableItem> items = new List<PurchasableItem>();
 		using (JsonDocument doc = JsonDocument.Parse(json))
 		{
-			if (doc.RootElement.ValueKind == JsonValueKind.Array)
-			{
-				foreach (JsonElement e in doc.RootElement.EnumerateArray())
-					items.Add(ReadItem(e, null));
-			}
-			else
-			{
-				foreach (JsonProperty p in doc.RootElement.EnumerateObject())
-					items.Add(ReadItem(p.Value, p.Name));
-			}
+			foreach (JsonElement e in doc.RootElement.EnumerateArray())
+				items.Add(ReadItem(e));
 		}
 		return items;
 	}
 
-	static PurchasableItem ReadItem(JsonElement e, string id)
+	static PurchasableItem ReadItem(JsonElement e)
 	{
 		JsonElement v;
 		PurchasableItem item = new PurchasableItem();
-		item.Id = e.TryGetProperty("id", out v) ? v.GetString() : id;
+		item.Id = e.GetProperty("id").GetString();
 		item.name = e.TryGetProperty("name", out v) ? v.GetString() : item.Id;
 		item.localizedTitle = item.name;
 		item.priceInLocalCurrency = e.TryGetProperty("price", out v) ? v.GetDecimal() : 0m;

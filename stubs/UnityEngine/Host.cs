@@ -1,4 +1,4 @@
-// The host's side of the Unity stand-in (not Unity's API): the scene table, field bindings, frame stepping and reset for the example and the tests.
+// Stand-in for what the Unity player does with its built scenes and its frame loop, as the host drives it (not Unity's API): the scene table, field bindings, frame stepping and reset for the example and the tests.
 using System;
 using System.Collections.Generic;
 

@@ -15,9 +15,7 @@ namespace UnityEngine
 	public class Rigidbody : Component
 	{
 		public float mass = 1f;
-		public float drag;
 		public float angularDrag = 0.05f;
-		public bool useGravity = true;
 		public bool isKinematic;
 		public Vector3 velocity;
 		public Vector3 angularVelocity;
@@ -81,8 +79,7 @@ namespace UnityEngine
 			}
 			if (!isKinematic)
 			{
-				velocity += ((useGravity ? Physics.gravity : Vector3.zero) + acceleration) * dt;
-				velocity *= Mathf.Clamp01(1f - drag * dt);
+				velocity += (Physics.gravity + acceleration) * dt;
 				angularVelocity += angularAcceleration * dt;
 				angularVelocity *= Mathf.Clamp01(1f - angularDrag * dt);
 				if (angularVelocity.magnitude > 7f)

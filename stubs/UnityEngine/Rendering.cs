@@ -155,8 +155,6 @@ namespace UnityEngine
 	public class Renderer : Behaviour
 	{
 		[SerializeField] Material m_Material;
-		// The stand-in's own value: the unscaled size that bounds reports around the object's position.
-		public Vector3 localSize;
 
 		public Material material
 		{
@@ -177,7 +175,8 @@ namespace UnityEngine
 			set { m_Material = value; }
 		}
 
-		public Bounds bounds { get { return new Bounds(transform.position, Vector3.Scale(localSize, transform.lossyScale)); } }
+		// Nothing is drawn, so nothing has a size: an empty box at the object's position.
+		public Bounds bounds { get { return new Bounds(transform.position, Vector3.zero); } }
 	}
 
 	public class SpriteRenderer : Renderer
@@ -255,9 +254,7 @@ namespace UnityEngine
 
 	public class Camera : Behaviour
 	{
-		public bool orthographic = true;
 		public float orthographicSize = 5f;
-		public float fieldOfView = 60f;
 		public float nearClipPlane = 0.3f;
 		public float farClipPlane = 1000f;
 
@@ -279,30 +276,22 @@ namespace UnityEngine
 
 		public float aspect { get { return (float)Screen.width / Screen.height; } }
 
+		// An orthographic camera: the ray starts on the near plane and runs along the view.
 		public Ray ScreenPointToRay(Vector3 p)
 		{
 			float nx = p.x / Screen.width * 2f - 1f;
 			float ny = p.y / Screen.height * 2f - 1f;
 			Transform t = transform;
 			Vector3 right = t.rotation * Vector3.right;
-			if (orthographic)
-			{
-				Vector3 origin = t.position + right * (nx * orthographicSize * aspect) + t.up * (ny * orthographicSize) + t.forward * nearClipPlane;
-				return new Ray(origin, t.forward);
-			}
-			float h = (float)Math.Tan(fieldOfView * Mathf.Deg2Rad / 2f);
-			Vector3 dir = t.forward + right * (nx * h * aspect) + t.up * (ny * h);
-			return new Ray(t.position, dir);
+			Vector3 origin = t.position + right * (nx * orthographicSize * aspect) + t.up * (ny * orthographicSize) + t.forward * nearClipPlane;
+			return new Ray(origin, t.forward);
 		}
 	}
 
 	public static class Screen
 	{
-		internal static int w = 1280;
-		internal static int h = 800;
-
-		public static int width { get { return w; } }
-		public static int height { get { return h; } }
+		public static int width { get { return 1280; } }
+		public static int height { get { return 800; } }
 	}
 
 	public static class Gizmos

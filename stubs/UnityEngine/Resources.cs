@@ -250,7 +250,7 @@ namespace UnityEngine
 			}
 			if (typeof(Object).IsAssignableFrom(t))
 			{
-				return Load(e.GetString(), t == typeof(Object) ? typeof(Object) : t);
+				return Load(e.GetString(), t);
 			}
 			if (t.IsArray || (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)))
 			{

@@ -59,7 +59,6 @@ namespace UnityEngine
 
 		public WWW(string url, WWWForm form)
 		{
-			this.url = url;
 			task = Fetch(url, form);
 		}
 
@@ -94,10 +93,8 @@ namespace UnityEngine
 
 		public static WWW LoadFromCacheOrDownload(string url, int version) { return new WWW(url); }
 
-		public string url { get; private set; }
 		public bool isDone { get { return task.IsCompleted; } }
 		public string error { get { return isDone ? failure : null; } }
-		public byte[] bytes { get { return isDone ? task.Result : new byte[0]; } }
 		public string text { get { return isDone ? Encoding.UTF8.GetString(task.Result) : ""; } }
 
 		// No bundle format here: a download never yields a bundle.
