@@ -31,27 +31,17 @@ namespace UnityEngine
 
 		public void MovePosition(Vector3 p) { moveTo = p; }
 
-		public void AddForce(Vector3 force, ForceMode mode)
-		{
-			if (isKinematic)
-			{
-				return;
-			}
-			switch (mode)
-			{
-				case ForceMode.Force: acceleration += force / mass; break;
-				case ForceMode.Acceleration: acceleration += force; break;
-				case ForceMode.Impulse: velocity += force / mass; break;
-				default: velocity += force; break;
-			}
-		}
+		public void AddForce(Vector3 force, ForceMode mode) { Apply(force, mode, ref acceleration, ref velocity); }
 
 		public void AddForce(float x, float y, float z, ForceMode mode) { AddForce(new Vector3(x, y, z), mode); }
 		public void AddRelativeForce(Vector3 force, ForceMode mode) { AddForce(transform.rotation * force, mode); }
 		public void AddRelativeForce(float x, float y, float z, ForceMode mode) { AddRelativeForce(new Vector3(x, y, z), mode); }
 
 		// Inertia is taken as the mass.
-		public void AddTorque(Vector3 torque, ForceMode mode)
+		public void AddTorque(Vector3 torque, ForceMode mode) { Apply(torque, mode, ref angularAcceleration, ref angularVelocity); }
+
+		// A force or torque by its mode: per mass or not, held for the step or applied at once.
+		void Apply(Vector3 amount, ForceMode mode, ref Vector3 accelerationOf, ref Vector3 velocityOf)
 		{
 			if (isKinematic)
 			{
@@ -59,10 +49,10 @@ namespace UnityEngine
 			}
 			switch (mode)
 			{
-				case ForceMode.Force: angularAcceleration += torque / mass; break;
-				case ForceMode.Acceleration: angularAcceleration += torque; break;
-				case ForceMode.Impulse: angularVelocity += torque / mass; break;
-				default: angularVelocity += torque; break;
+				case ForceMode.Force: accelerationOf += amount / mass; break;
+				case ForceMode.Acceleration: accelerationOf += amount; break;
+				case ForceMode.Impulse: velocityOf += amount / mass; break;
+				default: velocityOf += amount; break;
 			}
 		}
 
