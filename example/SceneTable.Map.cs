@@ -72,8 +72,13 @@ public static partial class SceneTable
 		Assign(item, "ItemsTexts", new EasyFontTextMesh[5]);
 		Assign(pizzeria, "objPizzaItem", item);
 		Root<AskDialog>();
-		// The leaderboard panel and its dialog point at each other.
-		Root<LeaderboardCountryPanel>();
+		// The leaderboard panel and its dialog point at each other. A country row is its own button;
+		// the global row stands in a holder that the panel pins under the top strip.
+		LeaderboardCountryPanel countries = Root<LeaderboardCountryPanel>();
+		Assign(countries, "CountryItem", CountryRow("CountryItem", countries.transform));
+		GameObject global = new GameObject("Global");
+		global.transform.parent = countries.transform;
+		Assign(countries, "GlobalItem", CountryRow("GlobalItem", global.transform));
 		Root<LeaderboardDialog>();
 		// Nothing on the map hides the invite dialog: it waits hidden.
 		Root<InviteDialog>().gameObject.SetActive(false);
@@ -101,5 +106,14 @@ public static partial class SceneTable
 			// One material per level mode.
 			Assign(attribs, "materials", new Material[9]);
 		}
+	}
+
+	static LeaderboardCountrySetter CountryRow(string name, Transform parent)
+	{
+		GameObject row = new GameObject(name);
+		row.transform.parent = parent;
+		LeaderboardCountrySetter setter = row.AddComponent<LeaderboardCountrySetter>();
+		Assign(setter, "UIButton", row.AddComponent<tk2dUIItem>());
+		return setter;
 	}
 }

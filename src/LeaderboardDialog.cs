@@ -155,14 +155,14 @@ public class LeaderboardDialog : ScrollableDialog
     }
 
     /// <summary>
-    /// Waits until the dialog reaches the Showed state, pauses 0.2 s, then rebuilds and shows it
+    /// Waits until the dialog reaches the Off state, pauses 0.2 s, then rebuilds and shows it
     /// again.
     /// </summary>
     public IEnumerator ReinitDialog(int index, List<Friend> Content)
     {
         ResultState = Result.Next;
 
-        while (!CurrentState.Equals(State.On))
+        while (!CurrentState.Equals(State.Off))
         {
             yield return null;
         }

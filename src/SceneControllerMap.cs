@@ -654,6 +654,11 @@ public class SceneControllerMap : MonoBehaviour
 			PanelGoldLives.ShowPanel();
 		}
 		ShowSettings();
+		if (FB.IsLoggedIn && ButtonMessage.ShouldShow())
+		{
+			ButtonMessage.Show(ButtonMessage.transform.localPosition.x);
+		}
+		ButtonAchievements.Show(ButtonAchievements.transform.localPosition.x);
 		// Buttons stack downward from -50 in steps of -90: leaderboard at -50, then pizza at -140
 		// and swords at -230 when unlocked.
 		int num = 0;

@@ -242,6 +242,17 @@ public class SocialTests : IDisposable
 		Assert.Equal("Ben", ((EasyFontTextMesh)Play.Field(first, "FriendName")).Text);
 		Assert.Equal("126", ((EasyFontTextMesh)Play.Field(first, "Cups")).Text);
 		Assert.Equal("Ann", ((EasyFontTextMesh)Play.Field(rows.GetChild(1).GetComponent<LeaderboardFriendScript>(), "FriendName")).Text);
+
+		// A tap on Italy brings the dialog back with its 18 levels; the locked USA changes nothing.
+		List<LeaderboardCountrySetter> countries = (List<LeaderboardCountrySetter>)Play.Field(Play.Field(map, "PanelLeaderboardCountry"), "CountryItems");
+		countries[1].Button.SimulateClick();
+		Until(() => board.CurrentState == Dialog.State.Off);
+		Until(() => board.CurrentState == Dialog.State.On);
+		countries[2].Button.SimulateClick();
+		Play.Frames(30);
+		Assert.Equal(Dialog.State.On, board.CurrentState);
+		Assert.Equal("DialogLeaderboards.Title1", ((SmartLocalization.Editor.LocalizedTextMesh)Play.Field(board, "TitleBottom")).LocalizedKey);
+		Assert.Equal("18", ((EasyFontTextMesh)Play.Field(rows.GetChild(0).GetComponent<LeaderboardFriendScript>(), "Cups")).Text);
 	}
 
 	// P12: accepting a friend's ask for a life or for a gate key sends one back and clears the ask.
@@ -255,7 +266,15 @@ public class SocialTests : IDisposable
 		LoginFromMenu();
 		Assert.Equal(2, PlayerData.ReceivedRequests.Count);
 
-		MessageDialog inbox = Open<MessageDialog>(Map(), "OnMessageDialog", "DialogMessage");
+		// Closing the inbox brings back the map's message and achievements buttons.
+		SceneControllerMap map = Map();
+		MessageDialog inbox = Open<MessageDialog>(map, "OnMessageDialog", "DialogMessage");
+		Play.Click(inbox, "OnClosePressed");
+		Until(() => inbox.CurrentState == Dialog.State.Off);
+		Play.Frames(30);
+		Assert.True(((Component)Play.Field(map, "ButtonMessage")).gameObject.activeSelf);
+		Assert.True(((Component)Play.Field(map, "ButtonAchievements")).gameObject.activeSelf);
+		inbox = Open<MessageDialog>(map, "OnMessageDialog", "DialogMessage");
 		Play.Click(inbox, "OnAcceptClick");
 
 		Assert.Empty(PlayerData.ReceivedRequests);
