@@ -30,6 +30,7 @@ public class SceneMenuController : MonoBehaviour
 	{		
 		facebookButton.SetActive(false);
 		SocialWrapper.btnFacebook = facebookButton;
+		SocialWrapper.DialogSettings = DialogSettings;
 		
 		SetAutoQualityLevel();		
 	}
@@ -256,6 +257,11 @@ public class SceneMenuController : MonoBehaviour
 			LoadingScript.prevScene = LoadingScript.sceneType.Menu;
 		}
 		Application.LoadLevel("sceneLoading");
+	}
+	
+	private void ShowSettingsDialog()
+	{
+		DialogSettings.ShowDialog();
 	}
 	
 	private void ShowMenuBar()

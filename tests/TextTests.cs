@@ -79,21 +79,26 @@ public class TextTests
 		}
 	}
 
-	// The settings dialog of a started menu (offline: no level update check), shown.
+	// The settings dialog of a started menu (offline: no level update check), opened from the
+	// menu bar.
 	static SettingsDialog OpenSettings()
 	{
 		Play.SetStatic(typeof(SceneMenuController), "bFirstStart", true);
 		Play.Load("sceneMenu");
 		Host.Reachability = NetworkReachability.NotReachable;
 		Play.Frames(3);
-		SettingsDialog settings = (SettingsDialog)Play.Field(Play.Find<SceneMenuController>(), "DialogSettings");
-		settings.ShowDialog();
+		SceneMenuController menu = Play.Find<SceneMenuController>();
+		Play.Click(menu, "ShowMenuBar");
+		Play.Until(() => ((ScriptMenuBar)Play.Field(menu, "menuBar")).state == ScriptMenuBar.State.On);
+		Play.Click(menu, "ShowSettingsDialog");
+		SettingsDialog settings = (SettingsDialog)Play.Field(menu, "DialogSettings");
 		Play.Until(() => settings.CurrentState == Dialog.State.On);
 		return settings;
 	}
 
 	// M4: the notifications toggle is kept (off clears the device's notifications), the links open,
-	// a failed Play Games sign-in shows its error, and about shows the version.
+	// a failed Play Games sign-in shows its error, a closed Facebook sign-in returns to settings,
+	// and about shows the version.
 	[Fact]
 	public void SettingsHandlersKeepOptionsOpenLinksSignInAndShowTheVersion()
 	{
@@ -120,6 +125,12 @@ public class TextTests
 		Dialog error = (Dialog)Play.Field(settings, "googleErrorDialog");
 		Play.Until(() => error.CurrentState == Dialog.State.On);
 		Play.Click(error, "OnClosePressed");
+		Play.Until(() => settings.CurrentState == Dialog.State.On);
+
+		// Closing the connecting dialog of a Facebook sign-in returns to settings too.
+		Play.Click(settings, "ShowLogoutDialog");
+		Play.Until(() => SocialWrapper.facebookDialog.CurrentState == Dialog.State.On);
+		Play.Click(SocialWrapper.facebookDialog, "OnClosePressed");
 		Play.Until(() => settings.CurrentState == Dialog.State.On);
 
 		Play.Click(settings, "ShowAboutDialog");
