@@ -41,7 +41,19 @@ public static partial class SceneTable
 		Assign(scorebar, "targetFillSprite", fill.AddComponent<tk2dClippedSprite>());
 		Root<ScriptCountbar>();
 		Root<ScriptLifebar>();
-		Root<OrdersController>();
+		// The order card that the orders copy: its wrong-ingredient slot is an object of its own,
+		// which the card shows and hides.
+		OrdersController orders = Root<OrdersController>();
+		GameObject card = new GameObject("Order");
+		card.transform.parent = orders.transform;
+		card.SetActive(false);
+		GameObject slot = new GameObject("WrongIngredientSlot");
+		slot.transform.parent = card.transform;
+		GameObject wrong = new GameObject("wrongIngredient");
+		wrong.transform.parent = slot.transform;
+		ScriptOrder order = card.AddComponent<ScriptOrder>();
+		Assign(order, "wrongIngredient", wrong.AddComponent<ScriptOrderItem>());
+		Assign(orders, "orderPrefab", order);
 		// One coins-and-lives panel, one sword panel and one friends' ranking, which the play dialog
 		// and the game share.
 		Root<PanelArea>();

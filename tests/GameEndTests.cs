@@ -67,7 +67,8 @@ public class GameEndTests : IDisposable
 	}
 
 	// G7: each cut ingredient of the order takes one off its card; a cut fruit pauses the level and
-	// clears the field, the trash cook comes, the card fills up again and play resumes.
+	// clears the field, the trash cook comes, the card fills up again and play resumes until it is
+	// complete.
 	[Fact]
 	public void CutIngredientsFillTheOrderAndAWrongFruitResetsIt()
 	{
@@ -89,6 +90,13 @@ public class GameEndTests : IDisposable
 		Assert.False(level.isPausedFormations);
 		Play.Until(() => card.Count == wanted, 120);
 		Assert.Same(card, level.OrderBar.CurrentOrder);
+
+		// The card stays on screen and the next cuts complete it.
+		Play.Frames(30);
+		Assert.True(card.gameObject.activeSelf);
+		while (!card.isCompleted)
+			Play.Cut(Play.Await(m => card.Contain(m.ItemType) && !LevelController.ActiveItems.Exists(b => b != null && (b.isBomb || b.isFruit) && (b.transform.position - m.transform.position).magnitude < 300f), 3000, false));
+		Assert.Empty(Host.Errors);
 	}
 
 	// G8: in a lives level an ingredient that falls off the screen costs a life; with the Bubble
