@@ -140,6 +140,12 @@ public static class ScriptLevelUpdater
 	
 	private static void CompareBundleWithLocalData (int levelNumber)
 	{
+		LevelController newContr = bundle == null ? null : bundle.LoadAsset<LevelController>("level-"+levelNumber);
+		LevelController oldContr = GetLevel(levelNumber);
+		if(newContr == null || (newContr.ScoreTarget1 == oldContr.ScoreTarget1 && newContr.ScoreTarget2 == oldContr.ScoreTarget2 && newContr.ScoreTarget3 == oldContr.ScoreTarget3))
+			return;
+		int oldScore = PlayerData.scores[levelNumber-1];
+		PlayerData.scores[levelNumber-1] = calculateNewScore(levelNumber, oldScore, getStars(oldContr, oldScore), newContr);
 	}
 	
 	private static int calculateNewScore(int level, int oldScore, int oldStars, LevelController newContr)

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Threading;
 using UnityEngine;
@@ -157,23 +158,50 @@ public class SocialTests : IDisposable
 		Assert.DoesNotContain(queued, op => op.Command == "LD" || op.Command == "UPG");
 	}
 
-	// D4: the first start asks the level server for levels newer than the saved version and
-	// keeps the version it is given.
+	// D4: the first start asks the level server for levels newer than the saved version, keeps the
+	// version it is given, and a played level whose targets the new bundle changes keeps its stars
+	// on them; nothing changes offline or when the bundle holds no level.
 	[Fact]
-	public void FirstStartAsksLevelServerForNewerLevels()
+	public void FirstStartTakesNewerLevelsAndKeepsTheStars()
 	{
 		GameServer srv = Server();
-		srv.LevelVersion = 3;
+		srv.LevelVersion = 7;
+		srv.BundleLevels["level-2"] = "{\"components\":{\"LevelController\":{\"scoreTarget1\":1000,\"scoreTarget2\":2000,\"scoreTarget3\":3000}}}";
+		srv.BundleLevels["level-3"] = "{\"components\":{\"LevelController\":{\"scoreTarget1\":400,\"scoreTarget2\":600,\"scoreTarget3\":840}}}";
+		PlayerData.SetScore(1, 120);
+		PlayerData.SetScore(2, 250);
+		PlayerData.SetScore(3, 700);
 		PlayerPrefs.SetInt(ScriptLevelUpdater.ID_VER, 2);
 		PlayerPrefs.SetString("appVer", Common.BundleVersion);
-		Play.SetStatic(typeof(SceneMenuController), "bFirstStart", true);
-		Play.Load("sceneMenu");
 
-		Until(() => ScriptLevelUpdater.currentLevelVersion == 3);
+		StartMenu();
+		Until(() => ScriptLevelUpdater.isFinished);
 
 		Assert.Equal("lvl_ver=2&app_ver=" + Common.BundleVersion + "&platform=android", Assert.Single(srv.LevelChecks));
-		Assert.Equal(3, PlayerPrefs.GetInt(ScriptLevelUpdater.ID_VER));
+		Assert.Equal(7, PlayerPrefs.GetInt(ScriptLevelUpdater.ID_VER));
+		PlayerData.scores.Clear();
+		typeof(PlayerData).GetMethod("Load", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
+		Assert.Equal(new List<int> { 120, 2000, 700 }, PlayerData.scores);
+
+		srv.LevelVersion = 8;
+		StartMenu();
+		Host.Reachability = NetworkReachability.NotReachable;
+		Play.Frames(30);
+		Assert.Single(srv.LevelChecks);
+		srv.BundleLevels.Clear();
+		StartMenu();
+		Until(() => ScriptLevelUpdater.isFinished);
+		Assert.Equal(8, PlayerPrefs.GetInt(ScriptLevelUpdater.ID_VER));
+		Assert.Equal(new List<int> { 120, 2000, 700 }, PlayerData.scores);
 		srv.LevelVersion = 0;
+	}
+
+	// A start of the game: the menu checks for newer levels.
+	static void StartMenu()
+	{
+		Play.SetStatic(typeof(ScriptLevelUpdater), "<isFinished>k__BackingField", false);
+		Play.SetStatic(typeof(SceneMenuController), "bFirstStart", true);
+		Play.Load("sceneMenu");
 	}
 
 	// The map, entered from a played level with full lives.

@@ -35,6 +35,8 @@ public class GameServer
 	public readonly List<string> LevelChecks = new List<string>();
 	// The newest level version the level server offers; 0 offers none.
 	public int LevelVersion;
+	// The levels its bundle holds, by asset name, each in the prefab form of Resources.
+	public readonly Dictionary<string, string> BundleLevels = new Dictionary<string, string>();
 
 	readonly TcpListener listener;
 
@@ -78,6 +80,7 @@ public class GameServer
 			Posts.Clear();
 			LevelChecks.Clear();
 			LevelVersion = 0;
+			BundleLevels.Clear();
 		}
 	}
 
@@ -163,12 +166,17 @@ public class GameServer
 	}
 
 	// The level server: "null" when the game has the newest levels, else where the newer bundle is;
-	// any other address is the bundle itself (empty).
+	// any other address is the bundle itself: its levels as one JSON object, nothing when it has none.
 	string Get(string target)
 	{
 		int q = target.IndexOf('?');
 		if (q < 0 || !target.Substring(0, q).EndsWith("/script.php"))
-			return "";
+		{
+			List<string> levels = new List<string>();
+			foreach (KeyValuePair<string, string> level in BundleLevels)
+				levels.Add(JsonSerializer.Serialize(level.Key) + ":" + level.Value);
+			return levels.Count == 0 ? "" : "{" + string.Join(",", levels) + "}";
+		}
 		Dictionary<string, string> query = Fields(target.Substring(q + 1));
 		LevelChecks.Add(target.Substring(q + 1));
 		string have;

@@ -55,6 +55,12 @@ namespace UnityEngine
 				t.text = File.ReadAllText(file);
 				return t;
 			}
+			return Pick(asset, type);
+		}
+
+		// The asset, or its component of the type.
+		internal static Object Pick(Object asset, Type type)
+		{
 			GameObject go = asset as GameObject;
 			if (go != null && typeof(Component).IsAssignableFrom(type))
 			{
@@ -116,7 +122,7 @@ namespace UnityEngine
 		}
 
 		// One object of a prefab; an object given inline as the value of a field is a child of the object that holds the field.
-		static GameObject Build(JsonElement root, string name, Transform parent)
+		internal static GameObject Build(JsonElement root, string name, Transform parent)
 		{
 			Engine.assetDepth++;
 			GameObject go = new GameObject(name);

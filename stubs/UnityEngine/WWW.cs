@@ -1,8 +1,9 @@
-// Stand-in for Unity's WWW and WWWForm: real HTTP through System.Net.Http; the coroutine runner polls isDone.
+// Stand-in for Unity's WWW, WWWForm and AssetBundle: real HTTP through System.Net.Http; the coroutine runner polls isDone.
 using System;
 using System.Collections.Generic;
 using System.Net.Http;
 using System.Text;
+using System.Text.Json;
 using System.Threading.Tasks;
 
 namespace UnityEngine
@@ -43,8 +44,29 @@ namespace UnityEngine
 		}
 	}
 
+	// A downloaded bundle: a JSON object of named assets, each in the prefab form of Resources.
 	public class AssetBundle : Object
 	{
+		JsonElement assets;
+
+		internal static AssetBundle Read(byte[] data)
+		{
+			try
+			{
+				JsonElement root = JsonDocument.Parse(data).RootElement;
+				return root.ValueKind == JsonValueKind.Object ? new AssetBundle { assets = root } : null;
+			}
+			catch (JsonException)
+			{
+				return null;
+			}
+		}
+
+		public T LoadAsset<T>(string name) where T : Object
+		{
+			JsonElement asset;
+			return assets.TryGetProperty(name, out asset) ? (T)Loader.Pick(Loader.Build(asset, name, null), typeof(T)) : null;
+		}
 	}
 
 	public class WWW
@@ -97,7 +119,6 @@ namespace UnityEngine
 		public string error { get { return isDone ? failure : null; } }
 		public string text { get { return isDone ? Encoding.UTF8.GetString(task.Result) : ""; } }
 
-		// No bundle format here: a download never yields a bundle.
-		public AssetBundle assetBundle { get { return null; } }
+		public AssetBundle assetBundle { get { return isDone && failure == null ? AssetBundle.Read(task.Result) : null; } }
 	}
 }
