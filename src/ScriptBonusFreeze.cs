@@ -7,59 +7,67 @@ using UnityEngine;
 /// </summary>
 public class ScriptBonusFreeze : MonoBehaviour
 {
-	public delegate void OnFinishEventHandler(object sender);
-	public event OnFinishEventHandler OnFinish;
+    public delegate void OnFinishEventHandler(object sender);
+    public event OnFinishEventHandler OnFinish;
 
-	[SerializeField]
-	private float slowTimeScale = 0.5f;
+    [SerializeField]
+    private float slowTimeScale = 0.5f;
 
-	private bool finish = false;
+    private bool finish = false;
 
-	public float TimeScale { get; private set; } = 1f;
+    private float timeScale = 1f;
 
-	private void OnEnable()
-	{
-		this.finish = false;
-		StartCoroutine(StartBonusFreeze());
-	}
+    public float TimeScale
+    {
+        get
+        {
+            return this.timeScale;
+        }
+    }
 
-	private void OnDisable()
-	{
-		this.TimeScale = 1f;
-	}
+    private void OnEnable()
+    {
+        this.finish = false;
+        StartCoroutine(StartBonusFreeze());
+    }
 
-	public void Finish()
-	{
-		this.finish = true;
-	}
+    private void OnDisable()
+    {
+        this.timeScale = 1f;
+    }
 
-	private IEnumerator StartBonusFreeze()
-	{
-		this.TimeScale = this.slowTimeScale;
+    public void Finish()
+    {
+        this.finish = true;
+    }
 
-		float duration = 0f;
-		if (SwordController.GetSword().HasFeature(SwordController.Type.Freeze))
-		{
-			duration = SwordController.GetSword()
-									  .GetFeature(SwordController.Type.Freeze)
-									  .GetFloatValue(-1);
-		}
+    private IEnumerator StartBonusFreeze()
+    {
+        this.timeScale = this.slowTimeScale;
 
-		// Counted in real seconds (scaled time divided by the scale), so the slow-down does not
-		// stretch the bonus; while paused nothing is counted.
-		float t = 0f;
-		while (t < duration && !this.finish)
-		{
-			yield return null;
-			if (Time.timeScale > 0)
-				t += Time.deltaTime / Time.timeScale;
-		}
+        float duration = 0f;
+        if (SwordController.GetSword().HasFeature(SwordController.Type.Freeze))
+        {
+            duration = SwordController.GetSword()
+                                      .GetFeature(SwordController.Type.Freeze)
+                                      .GetFloatValue(-1);
+        }
 
-		this.TimeScale = 1f;
-		if (this.OnFinish != null)
-		{
-			OnFinish(this);
-		}
-		this.gameObject.SetActive(false);
-	}
+        // Counted in real seconds (scaled time divided by the scale), so the slow-down does not
+        // stretch the bonus; while paused nothing is counted.
+        float t = 0f;
+        while (t < duration && !this.finish)
+        {
+            yield return null;
+            if (Time.timeScale > 0)
+                t += Time.deltaTime / Time.timeScale;
+        }
+
+        this.timeScale = 1f;
+        if (this.OnFinish != null)
+        {
+            OnFinish(this);
+        }
+        this.gameObject.SetActive(false);
+    }
 }

@@ -168,6 +168,8 @@ public class SocialTests : IDisposable
 		srv.LevelVersion = 7;
 		srv.BundleLevels["level-2"] = "{\"components\":{\"LevelController\":{\"scoreTarget1\":1000,\"scoreTarget2\":2000,\"scoreTarget3\":3000}}}";
 		srv.BundleLevels["level-3"] = "{\"components\":{\"LevelController\":{\"scoreTarget1\":400,\"scoreTarget2\":600,\"scoreTarget3\":840}}}";
+		PlayerData.scores.Clear();
+		PlayerData.dbStars.Clear();
 		PlayerData.SetScore(1, 120);
 		PlayerData.SetScore(2, 250);
 		PlayerData.SetScore(3, 700);

@@ -66,11 +66,6 @@ public class GameServer
 		thread.Start();
 	}
 
-	public void Stop()
-	{
-		listener.Stop();
-	}
-
 	public void Clear()
 	{
 		lock (this)

@@ -1,10 +1,9 @@
-// Stand-in for the Play Games achievements: unlocks and increments are recorded in memory.
+// Stand-in for the Play Games achievements: unlocks are recorded in memory, increments are dropped.
 using System.Collections.Generic;
 
 public static class Achievement
 {
 	public static readonly HashSet<string> Unlocked = new HashSet<string>();
-	public static readonly Dictionary<string, int> Steps = new Dictionary<string, int>();
 
 	public static void Unlock(string id)
 	{
@@ -13,8 +12,5 @@ public static class Achievement
 
 	public static void Increment(string id, int steps)
 	{
-		int total;
-		Steps.TryGetValue(id, out total);
-		Steps[id] = total + steps;
 	}
 }

@@ -246,9 +246,8 @@ namespace UnityEngine
 				fixedTime = Time.time;
 			}
 			Each("Update");
-			Resume(false);
+			Resume();
 			Each("LateUpdate");
-			Resume(true);
 			foreach (KeyValuePair<Object, float> d in doomed.ToArray())
 			{
 				if (Time.time >= d.Value)
@@ -418,15 +417,9 @@ namespace UnityEngine
 				co.waitFor = y;
 				co.waitFrame = Time.frameCount + 1;
 				co.waitUntil = float.NegativeInfinity;
-				co.endOfFrame = false;
 				if (y is WaitForSeconds)
 				{
 					co.waitUntil = Time.time + ((WaitForSeconds)y).seconds;
-				}
-				else if (y is WaitForEndOfFrame)
-				{
-					co.endOfFrame = true;
-					co.waitFrame = inFrame ? Time.frameCount : Time.frameCount + 1;
 				}
 				else if (y is IEnumerator)
 				{
@@ -457,11 +450,11 @@ namespace UnityEngine
 			}
 		}
 
-		static void Resume(bool endOfFrame)
+		static void Resume()
 		{
 			foreach (Coroutine co in coroutines.ToArray())
 			{
-				if (co.done || co.endOfFrame != endOfFrame || co.waitFrame > Time.frameCount || co.waitFor is Coroutine || Time.time < co.waitUntil)
+				if (co.done || co.waitFrame > Time.frameCount || co.waitFor is Coroutine || Time.time < co.waitUntil)
 				{
 					continue;
 				}
@@ -611,14 +604,7 @@ namespace UnityEngine
 			{
 				throw new ArgumentException("The Object you want to instantiate is null.");
 			}
-			GameObject src = original as GameObject ?? (original is Component ? ((Component)original).go : null);
-			if (src == null)
-			{
-				Object copy = (Object)Activator.CreateInstance(original.GetType(), true);
-				CopyFields(original, copy, new Dictionary<object, object>(), 0);
-				copy.name = original.name + "(Clone)";
-				return copy;
-			}
+			GameObject src = original as GameObject ?? ((Component)original).go;
 			Dictionary<object, object> map = new Dictionary<object, object>();
 			GameObject root = CloneTree(src, null, map);
 			foreach (KeyValuePair<object, object> pair in map)

@@ -214,31 +214,27 @@ namespace UnityEngine
 			return all.Length > 0 ? all[0] : null;
 		}
 
-		public T[] GetComponentsInChildren<T>() where T : Component { return GetComponentsInChildren<T>(false); }
-
-		public T[] GetComponentsInChildren<T>(bool includeInactive) where T : Component
+		public T[] GetComponentsInChildren<T>() where T : Component
 		{
 			List<T> list = new List<T>();
-			Collect(this, includeInactive, list);
+			Collect(this, list);
 			return list.ToArray();
 		}
 
-		static void Collect<T>(GameObject go, bool includeInactive, List<T> list) where T : Component
+		static void Collect<T>(GameObject go, List<T> list) where T : Component
 		{
-			if (!includeInactive && !go.activeInHierarchy)
+			if (!go.activeInHierarchy)
 			{
 				return;
 			}
 			list.AddRange(go.GetComponents<T>());
 			foreach (Transform child in go.transform.children.ToArray())
 			{
-				Collect(child.go, includeInactive, list);
+				Collect(child.go, list);
 			}
 		}
 
-		public void SendMessage(string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
 		public void SendMessage(string methodName, object value) { SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
-		public void SendMessage(string methodName, SendMessageOptions options) { SendMessage(methodName, null, options); }
 
 		public void SendMessage(string methodName, object value, SendMessageOptions options)
 		{
@@ -298,20 +294,11 @@ namespace UnityEngine
 			}
 		}
 
-		public string tag
-		{
-			get { return go.tag; }
-			set { go.tag = value; }
-		}
-
 		public T GetComponent<T>() where T : Component { return go.GetComponent<T>(); }
-		public Component GetComponent(Type type) { return go.GetComponent(type); }
 		public Component GetComponent(string type) { return go.GetComponent(type); }
 		public T[] GetComponents<T>() where T : Component { return go.GetComponents<T>(); }
 		public T GetComponentInChildren<T>() where T : Component { return go.GetComponentInChildren<T>(); }
 		public T[] GetComponentsInChildren<T>() where T : Component { return go.GetComponentsInChildren<T>(); }
-		public T[] GetComponentsInChildren<T>(bool includeInactive) where T : Component { return go.GetComponentsInChildren<T>(includeInactive); }
-		public void SendMessage(string methodName, object value) { go.SendMessage(methodName, value); }
 		public bool CompareTag(string t) { return go.tag == t; }
 	}
 
@@ -352,7 +339,6 @@ namespace UnityEngine
 		internal IEnumerator routine;
 		internal bool done;
 		internal bool running;
-		internal bool endOfFrame;
 		internal object waitFor;
 		internal int waitFrame;
 		internal float waitUntil;
@@ -367,10 +353,6 @@ namespace UnityEngine
 		{
 			this.seconds = seconds;
 		}
-	}
-
-	public sealed class WaitForEndOfFrame : YieldInstruction
-	{
 	}
 
 	// Yielded by other stand-ins (e.g. a request) to wait while keepWaiting is true.

@@ -248,8 +248,6 @@ namespace UnityEngine
 			}
 			return false;
 		}
-
-		public void Stop() { playing = false; }
 	}
 
 	public class Camera : Behaviour

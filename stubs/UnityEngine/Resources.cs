@@ -48,13 +48,6 @@ namespace UnityEngine
 			{
 				asset = cache[path] = Read(file);
 			}
-			if (type == typeof(TextAsset) && !(asset is TextAsset))
-			{
-				TextAsset t = new TextAsset();
-				t.name = asset.name;
-				t.text = File.ReadAllText(file);
-				return t;
-			}
 			return Pick(asset, type);
 		}
 

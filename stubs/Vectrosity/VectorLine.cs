@@ -11,10 +11,6 @@ namespace Vectrosity
 
 	public class VectorLine
 	{
-		public string name;
-		public Material material;
-		public float lineWidth;
-		public LineType lineType;
 		// 2D lines keep z at 0.
 		public Vector3[] points;
 
@@ -29,11 +25,7 @@ namespace Vectrosity
 
 		public VectorLine(string name, Vector3[] points, Material material, float width, LineType lineType)
 		{
-			this.name = name;
 			this.points = points;
-			this.material = material;
-			lineWidth = width;
-			this.lineType = lineType;
 		}
 
 		// Fills the first segments + 1 points with a Catmull-Rom spline through the given points.

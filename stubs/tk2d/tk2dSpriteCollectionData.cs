@@ -4,18 +4,12 @@ using UnityEngine;
 
 public class tk2dSpriteCollectionData : MonoBehaviour
 {
-	public Texture texture;
 	public string[] spriteNames = new string[0];
-	public Rect[] regions = new Rect[0];
-	public Vector2[] anchors = new Vector2[0];
 
 	public static tk2dSpriteCollectionData CreateFromTexture(Texture texture, tk2dSpriteCollectionSize size, string[] names, Rect[] regions, Vector2[] anchors)
 	{
 		tk2dSpriteCollectionData data = new GameObject("SpriteCollection").AddComponent<tk2dSpriteCollectionData>();
-		data.texture = texture;
 		data.spriteNames = names;
-		data.regions = regions;
-		data.anchors = anchors;
 		return data;
 	}
 
