@@ -179,7 +179,7 @@ public class SocialTests : IDisposable
 		StartMenu();
 		Until(() => ScriptLevelUpdater.isFinished);
 
-		Assert.Equal("lvl_ver=2&app_ver=" + Common.BundleVersion + "&platform=android", Assert.Single(srv.LevelChecks));
+		Assert.Single(srv.LevelChecks, "lvl_ver=2&app_ver=" + Common.BundleVersion + "&platform=android");
 		Assert.Equal(7, PlayerPrefs.GetInt(ScriptLevelUpdater.ID_VER));
 		PlayerData.scores.Clear();
 		typeof(PlayerData).GetMethod("Load", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
@@ -189,10 +189,11 @@ public class SocialTests : IDisposable
 		StartMenu();
 		Host.Reachability = NetworkReachability.NotReachable;
 		Play.Frames(30);
-		Assert.Single(srv.LevelChecks);
+		ScriptLevelUpdater.Download();
 		srv.BundleLevels.Clear();
 		StartMenu();
 		Until(() => ScriptLevelUpdater.isFinished);
+		Assert.Single(srv.LevelChecks, "lvl_ver=7&app_ver=" + Common.BundleVersion + "&platform=android");
 		Assert.Equal(8, PlayerPrefs.GetInt(ScriptLevelUpdater.ID_VER));
 		Assert.Equal(new List<int> { 120, 2000, 700 }, PlayerData.scores);
 		srv.LevelVersion = 0;
