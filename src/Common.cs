@@ -42,17 +42,8 @@ public static class Common
 	/// </summary>
 	public static int getStars(int level, int score)
 	{
-		LevelController levelData = Resources.Load<LevelController>("LevelData/level-" + level);
-		int stars = 0;
-		if (levelData == null)
-			return stars;
-		if (score >= levelData.ScoreTarget1)
-			stars = 1;
-		if (score >= levelData.ScoreTarget2)
-			stars = 2;
-		if (score >= levelData.ScoreTarget3)
-			stars = 3;
-		return stars;
+		LevelController levelData = ScriptLevelUpdater.GetLevel(level);
+		return levelData == null ? 0 : ScriptLevelUpdater.getStars(levelData, score);
 	}
 
 	/// <summary>

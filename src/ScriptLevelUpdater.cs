@@ -27,7 +27,7 @@ public static class ScriptLevelUpdater
 		isFinished = false;
 	}
 
-	static int getStars(LevelController levelData, int score)
+	public static int getStars(LevelController levelData, int score)
 	{
 		int stars = 0;
 		if(score >= levelData.ScoreTarget1)
