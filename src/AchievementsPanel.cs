@@ -18,13 +18,17 @@ public class AchievementsPanel : Area {
 
 	public void Initialize(){
 
-		// Each call adds ten copies of the item template, each inserted before the container's
-		// last item.
+		// The first call adds ten copies of the item template, each inserted before the
+		// container's last item; later calls keep them.
+		if (Regionlist != null)
+			return;
+		Regionlist = new List<GameObject>();
 		for (int i = 0; i<10; i++) {
 			tk2dUILayout go = Instantiate(itemButton) as tk2dUILayout;
 			t2dScroll.ContentLayoutContainer.AddLayoutAtIndex(go, tk2dUILayoutItem.FixedSizeLayoutItem(),t2dScroll.ContentLayoutContainer.ItemCount - 1);
 			// Copies start in the template's active state, so they are activated explicitly.
 			go.gameObject.SetActive(true);
+			Regionlist.Add(go.gameObject);
 		}
 
 	}

@@ -102,6 +102,9 @@ public class Area : MonoBehaviour {
         float t = 0;
         while (t < 1.0f)
         {
+            // A Show during the slide takes over: the hide ends here.
+            if (CurrentState == State.SlidingOn)
+                yield break;
             // Always eases from x 0, whatever the current position. At 4.4 per second it takes
             // about 0.23 s.
             transform.localPosition = myTween.easeInBack(new Vector3(0, transform.localPosition.y, transform.localPosition.z), new Vector3(-320f, transform.localPosition.y, transform.localPosition.z), t);

@@ -61,7 +61,7 @@ public class AskDialog : ScrollableDialog
 
 	private void OnLifeSent(string[] data)
 	{
-		Debug.Log ("OnLifeSent() : " + data.ToString () + ", " + data.Length);
+		Debug.Log ("OnLifeSent() : " + data + ", " + (data == null ? 0 : data.Length));
 		if (data != null)
 		{
 			for (int i = 0; i < data.Length; i ++)
@@ -78,7 +78,7 @@ public class AskDialog : ScrollableDialog
 
 	private void OnAskSent(string[] data)
 	{
-		Debug.Log ("OnLifeSent() : " + data.ToString () + ", " + data.Length);
+		Debug.Log ("OnLifeSent() : " + data + ", " + (data == null ? 0 : data.Length));
 		if (data != null)
 		{
 			for (int i = 0; i < data.Length; i ++)
@@ -96,7 +96,8 @@ public class AskDialog : ScrollableDialog
 	public void Init(int type)
 	{
 		Type = type;
-        getTitle();
+        Title.LocalizedKey = getTitle();
+		Desc.LocalizedKey = getDesc();
 		SetMessageList();
 		Scroll.Value = 0;
 		isCheckAllClicked = false;
@@ -223,6 +224,7 @@ public class AskDialog : ScrollableDialog
 			Debug.Log("FriendName num+1 " + friendName);
 			SetMessageContent(avatar, nameText, tempFriends[j].UID, friendName, Title, Desc);
             j++;
+			contentLength += 75;
 		}
 		
 		Debug.Log("counter " + j.ToString());

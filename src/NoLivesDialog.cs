@@ -176,8 +176,7 @@ public class NoLivesDialog : Dialog
 
     void OnAskSent(string[] data)
     {
-        // data.Length is read before the null check, so a null array throws here first.
-        Debug.Log("OnAskSent() : " + data.ToString() + ", " + data.Length);
+        Debug.Log("OnAskSent() : " + data + ", " + (data == null ? 0 : data.Length));
         if (data != null)
         {
             for (int i = 0; i < data.Length; i++)

@@ -522,10 +522,9 @@ public class PizzaMenuDialog : ScrollableDialog
                 {
                     if(PlayerPrefs.GetInt("opt_notifications", 1) == 1)
                     {
-                        // Seconds until the store reaches 2880. 2880 / hourlyIncome is integer
-                        // division, so at 75/h it gives 38 hours, not 38.4. At 60/h and p = 0.5:
-                        // 48 * 0.5 * 3600 = 86400 s.
-                        float t = (2880 / hourlyIncome) * (1f - p) * 3600;
+                        // Seconds until the store reaches 2880: at 75/h 38.4 hours. At 60/h and
+                        // p = 0.5: 48 * 0.5 * 3600 = 86400 s.
+                        float t = (2880f / hourlyIncome) * (1f - p) * 3600;
                         // Below 150 s nothing is scheduled and bSetNotification stays true, so
                         // this is retried every frame.
                         if(t > 150f)

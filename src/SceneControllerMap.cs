@@ -123,6 +123,8 @@ public class SceneControllerMap : MonoBehaviour
 
 	private SwordFeature unlockedFeature;
 
+	private bool friendsOnMap;
+
 	private void Awake()
 	{
 		if (FB.IsLoggedIn)
@@ -147,6 +149,7 @@ public class SceneControllerMap : MonoBehaviour
 		DialogFacebookReward.OnStatusChanged += OnFacebookRewardDialogHide;
 		DialogFacebook.OnStatusChanged += OnFacebookDialogHide;
 		DialogPizzaMenu.OnStatusChanged += OnPizzaMenuDialogHide;
+		DialogRate.OnStatusChanged += OnRateDialogHide;
 		PanelLeaderboardCountry.OnStatusChanged += OnLeaderboardPanelHide;
 		PanelGoldLives.OnButtonClick += OnPanelGoldLivesButtonClick;
 		PanelSword.OnStatusChanged += OnPanelSwordStateChange;
@@ -164,10 +167,12 @@ public class SceneControllerMap : MonoBehaviour
 		DialogMessage.OnStatusChanged -= OnMessageDialogHide;
 		DialogNewFeature.OnStatusChanged -= OnBoosterDialogHide;
 		DialogFacebookReward.OnStatusChanged -= OnFacebookRewardDialogHide;
+		DialogFacebook.OnStatusChanged -= OnFacebookDialogHide;
 		PanelSword.OnStatusChanged -= OnPanelSwordStateChange;
 		PanelLeaderboardCountry.OnStatusChanged -= OnLeaderboardPanelHide;
 		PanelGoldLives.OnButtonClick -= OnPanelGoldLivesButtonClick;
 		DialogPizzaMenu.OnStatusChanged -= OnPizzaMenuDialogHide;
+		DialogRate.OnStatusChanged -= OnRateDialogHide;
 		Tutorial.Cook.OnStatusChanged -= OnCookStateChanged;
 	}
 
@@ -406,8 +411,10 @@ public class SceneControllerMap : MonoBehaviour
 
 	private void SetPlayerPos(int level)
 	{
-		if (FB.IsLoggedIn)
+		// Friends are placed once, though a player with no scores is placed twice.
+		if (FB.IsLoggedIn && !friendsOnMap)
 		{
+			friendsOnMap = true;
 			SetFriendOnMap();
 		}
 		// Waypoints end at 127, so any higher level is treated as 127.
@@ -1243,8 +1250,8 @@ public class SceneControllerMap : MonoBehaviour
 			}
 			GameObject gameObject2 = gameObject.transform.FindChild("FriendPos").gameObject;
 			tk2dUIItem component = gameObject2.GetComponent<tk2dUIItem>();
-			// Subscribes once per friend placed here, so a slot shared by several friends gets the
-			// handler several times.
+			// Subscribes once per slot, however many friends are placed here.
+			component.OnClickUIItem -= OnFriendOnMap;
 			component.OnClickUIItem += OnFriendOnMap;
 			GameObject gameObject3 = (GameObject)UnityEngine.Object.Instantiate(FriendOnMap.gameObject, gameObject2.transform.position, Quaternion.identity);
 			gameObject3.transform.parent = gameObject2.transform;

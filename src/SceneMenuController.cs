@@ -86,12 +86,16 @@ public class SceneMenuController : MonoBehaviour
 				bFirstStart = false;
 			}
 			
-			Analytics.LogApplicationStart();				
-			
-			GameObject obj = new GameObject("CrossSceneController");
-			obj.AddComponent<CrossSceneController>();
-			// Created only on the first start and kept across scenes, so there is one instance.
-			DontDestroyOnLoad(obj);
+			// Offline this block runs on each visit; the start is logged and the controller made
+			// once, and kept across scenes, so there is one instance.
+			if (FindObjectOfType<CrossSceneController>() == null)
+			{
+				Analytics.LogApplicationStart();
+				
+				GameObject obj = new GameObject("CrossSceneController");
+				obj.AddComponent<CrossSceneController>();
+				DontDestroyOnLoad(obj);
+			}
 			
 			if(isOldVersion)
 			{

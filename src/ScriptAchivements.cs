@@ -78,6 +78,8 @@ public class ScriptAchivements : MonoBehaviour {
         {
             Icon.SetSprite ("Google-Play");
         }
+        // A hide still running is stopped so it cannot switch the button off.
+        StopAllCoroutines();
         StartCoroutine(AnimShow());
     }
 

@@ -49,6 +49,8 @@ public class ScriptMessage : MonoBehaviour
         // With zero requests the object stays active but is not animated; the next Update then
         // switches it off.
         if (PlayerData.ReceivedRequests.Count > 0 && transform.gameObject.activeSelf) {
+            // A hide still running is stopped so it cannot switch the button off.
+            StopAllCoroutines();
             StartCoroutine(AnimShow());
         }
     }

@@ -58,7 +58,8 @@ public class ScriptPizzaMenuButton : MonoBehaviour
         }
 
         // The slide starts from the current y, so a button caught mid-hide springs back from where
-        // it is.
+        // it is; the hide is stopped so it cannot switch the button off.
+        StopAllCoroutines();
         StartCoroutine(AnimShow());
     }
 

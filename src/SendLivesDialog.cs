@@ -215,12 +215,13 @@ public class SendLivesDialog : ScrollableDialog
             SetMessageContent(Avatar, Name, tmpFriends[j].UID, friendName);
 
             j++;
+            insY += 75;
         }
 
         if (j > 0)
         {
-            // insY holds 75 per full row only; the leftover adds nothing. Example: 6 friends gives
-            // 3 rows, so 225 - 300 + 100 = 25.
+            // insY holds 75 per row, the leftover's included. Example: 5 or 6 friends give 3 rows,
+            // so 225 - 300 + 100 = 25.
             Scroll.ContentLength = insY - 300 + 100;
         }
         else

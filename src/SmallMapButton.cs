@@ -61,6 +61,8 @@ public class SmallMapButton : MonoBehaviour
         }
 
         // The badge pop in AnimShow runs only if one of the branches above set bShowNotification.
+        // A hide still running is stopped so it cannot switch the button off.
+        StopAllCoroutines();
         StartCoroutine(AnimShow());
     }
 

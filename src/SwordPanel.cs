@@ -174,8 +174,9 @@ public class SwordPanel : MonoBehaviour
 
 	public void Hide()
 	{
-		// While the sword zoom is open, Hide does nothing; the zoom has to be closed first.
-		if (!isScaleSwordAnimation) // во время анимации тренажера нельзя скрывать тренажер
+		// While the sword zoom is open, Hide does nothing; the zoom has to be closed first. A panel
+		// already sliding off or small is not hidden again.
+		if (!isScaleSwordAnimation && (currentState == State.On || currentState == State.SlidingOn)) // во время анимации тренажера нельзя скрывать тренажер
 		{
 			if (dimm != null && LoadingScript.LevelName != "sceneGame")
 				dimm.Hide();
@@ -804,15 +805,16 @@ public class SwordPanel : MonoBehaviour
 			this.OnBeforeUpgradeClicked.Invoke();
 
 
+		// Blocks taps from the payment on, so a second upgrade tap or another feature tap cannot
+		// pay again or stop this coroutine.
+		this.InputBlocker.SetActive(true);
+
 		// если PanelArea currency animation is currently running, wait
 		PanelArea.AnimationEnded = false;
 		while (!PanelArea.AnimationEnded)
 		{
 			yield return null;
 		}
-
-
-		this.InputBlocker.SetActive(true);
 
 		// save & add
 		SwordController.GetSword().UpgradeFeature(SelectedTreeItem.GetFeature().Type, true);
@@ -850,15 +852,16 @@ public class SwordPanel : MonoBehaviour
 			this.OnBeforeUpgradeClicked.Invoke();
 
 
+		// Blocks taps from the payment on, so a second upgrade tap or another feature tap cannot
+		// pay again or stop this coroutine.
+		this.InputBlocker.SetActive(true);
+
 		// если PanelArea currency animation is currently running, wait
 		PanelArea.AnimationEnded = false;
 		while (!PanelArea.AnimationEnded)
 		{
 			yield return null;
 		}
-
-
-		this.InputBlocker.SetActive(true);
 
 		// save & add 
 		SwordController.GetSword().AddFeature(SelectedTreeItem.GetFeature(), true);

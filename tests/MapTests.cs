@@ -212,6 +212,25 @@ public class MapTests
 		Assert.Equal(TutorialScript.TutorialType.None, tutorial.ActualTutorialType);
 	}
 
+	// P6: a rate-dialog tutorial (a flag the scene may set) opens the rate dialog on the player's
+	// level; "not now" ends the tutorial, keeps its flag and opens the level's play dialog.
+	[Fact]
+	public void RateDialogTutorialEndsWhenTheDialogCloses()
+	{
+		Player(5, 6);
+		Enter();
+		TutorialScript tutorial = Part<TutorialScript>("Tutorial");
+		RateDialog rate = Part<RateDialog>("DialogRate");
+		tutorial.IsRateDialog = true;
+		Tap(6);
+		Play.Until(() => rate.CurrentState == Dialog.State.On, 60);
+		Play.Click(rate, "OnButtonNotNowClicked");
+
+		Play.Until(() => Part<PlayDialog>("DialogPlay").CurrentState == Dialog.State.On, 120);
+		Assert.False(tutorial.IsRateDialog);
+		Assert.Equal(1, PlayerPrefs.GetInt("rate6"));
+	}
+
 	// What a player does with a tutorial on the map: taps the cook away, closes the dialog it
 	// opens, taps what the hand points at (the level, the sword's tile, its upgrade, its X), opens
 	// the sword from the play dialog, taps the level a pending tutorial waits on.
@@ -264,6 +283,8 @@ public class MapTests
 		Play.Click(panel, "OnTreeItemClick", Tile(panel, SwordController.Type.Double).transform.FindChild("Button").GetComponent<tk2dUIItem>());
 
 		Play.Click(panel, "OnUpgradeClick");
+		// Taps are blocked from the payment on: no second payment, no other tile stopping it.
+		Assert.True(blocker.activeSelf);
 		Play.Until(() => SwordController.GetSword().HasFeature(SwordController.Type.Double), 120);
 		Assert.Equal(2400 - 1032, PlayerData.gold);
 		Play.Until(() => !blocker.activeSelf, 900);
@@ -280,6 +301,29 @@ public class MapTests
 		Assert.Equal(2, SwordController.GetSword().GetFeature(SwordController.Type.Double).CurrentLevel);
 	}
 
+	// P7 from the play dialog: the panel opens from its small button; a double X shrinks it back
+	// once, and the next opening stays open.
+	[Fact]
+	public void SwordPanelFromThePlayDialogShrinksOnceOnADoubleX()
+	{
+		Player(6, 7);
+		Enter();
+		SwordPanel panel = Part<SwordPanel>("PanelSword");
+		PlayDialog play = Part<PlayDialog>("DialogPlay");
+		Tap(7);
+		Play.Until(() => play.CurrentState == Dialog.State.On, 60);
+		Play.Click(play, "OnSwordOpenPressed");
+		Play.Until(() => panel.CurrentState == SwordPanel.State.On, 60);
+		Play.Click(panel, "OnTopClickedClose");
+		Play.Click(panel, "OnTopClickedClose");
+		Play.Until(() => panel.CurrentState == SwordPanel.State.SmallOn, 60);
+
+		Play.Click(play, "OnSwordOpenPressed");
+		Play.Until(() => panel.CurrentState == SwordPanel.State.On, 60);
+		Play.Frames(30);
+		Assert.Equal(SwordPanel.State.On, panel.CurrentState);
+	}
+
 	// P9: the pizzeria lists the recipes of the levels passed, opens with three, earns per hour up
 	// to 2880 (badge on when full) and the claim pays the gold, saves and clears the badge.
 	[Fact]
@@ -289,6 +333,12 @@ public class MapTests
 		PlayerPrefs.SetInt("kyopnpiz", 0);
 		PlayerPrefs.SetInt("not_pizzanmeu", 0);
 		Enter();
+		// The map's pizzeria button, shown again while it still slides away, stays on.
+		Play.Click(map, "HideMapItems", false);
+		Play.Frames(2);
+		Play.Click(map, "ShowMapItems", false);
+		Play.Frames(60);
+		Assert.True(Part<ScriptPizzaMenuButton>("ButtonPizzaMenu").gameObject.activeSelf);
 		PizzaMenuDialog pizzeria = Part<PizzaMenuDialog>("DialogPizzaMenu");
 		Play.Click(map, "ShowPizzaMenuDialog");
 		Play.Until(() => pizzeria.CurrentState == Dialog.State.On, 60);

@@ -53,6 +53,12 @@ public class MenuTests
 		Assert.Equal(Common.BundleVersion, PlayerPrefs.GetString("appVer"));
 		Assert.NotNull(GameObject.Find("LevelUpdater"));
 		Assert.Same(Play.Field(menu, "music"), typeof(ScriptAudio).GetField("lastPlayedMusic", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null));
+		// A first start offline runs the first-start block again on the next visit.
+		Play.SetStatic(typeof(SceneMenuController), "bFirstStart", true);
+		Host.Reachability = NetworkReachability.NotReachable;
+		Application.LoadLevel("sceneMenu");
+		Play.Frames(1);
+		Host.Reachability = NetworkReachability.ReachableViaLocalAreaNetwork;
 		Application.LoadLevel("sceneMenu");
 		Play.Frames(1);
 		Assert.Single(UnityEngine.Object.FindObjectsOfType<CrossSceneController>());

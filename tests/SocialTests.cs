@@ -233,6 +233,8 @@ public class SocialTests : IDisposable
 		NewDevice(Settings("1001", "Ann", "1002", "Ben", true));
 		LoginFromMenu();
 		SendLivesDialog send = Open<SendLivesDialog>(Map(), "OnSendLivesDialog", "DialogSendLives");
+		// One friend fills one row of the list.
+		Assert.Equal(75 - 300 + 100, send.Scroll.ContentLength);
 		Play.Click(send, "OnAcceptClick");
 		Until(() => PlayerData.SentRequests.Count == 1);
 		Play.SetStatic(typeof(SocialWrapper), "isInitialised", false);
@@ -325,9 +327,14 @@ public class SocialTests : IDisposable
 		Play.Click(noLives, "OnAskPressed");
 		AskDialog ask = (AskDialog)Play.Field(noLives, "askDialog");
 		Until(() => ask.CurrentState == Dialog.State.On);
+		Assert.Equal(75 - 300 + 100, ask.Scroll.ContentLength);
 		Play.Click(ask, "OnAcceptClick");
+		// A cancelled request hands the callback no recipients (null): nothing is sent for it.
+		SocialWrapper.RequestsSentCallback(null);
 		Until(() => PlayerData.SentRequests.Count == 1);
 		Assert.True(PlayerData.RequestExists("1001", "1002", RequestData.REQUEST_ASK_LIFE));
+		noLives.AskLife(null);
+		SocialWrapper.RequestsSentCallback(null);
 
 		NewDevice(Settings("1004", "Dan", "1003", "Cid", false));
 		LoginFromMenu();
