@@ -41,6 +41,8 @@ public class Friend
         this.Name = Name;
         Cups = 0;
         VirtualAvatar = Avatar;
+        this.ActCountry = new int[LeaderboardCountryController.Countries.Count];
+        StarsList = new List<int>();
         Scores = new List<int>();
 
         isVirtual = true;

@@ -5,6 +5,7 @@ using Facebook.MiniJSON;
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using SimpleJSON;
 using UnityEngine;
 
@@ -198,7 +199,7 @@ public static class PlayerData
 				lifelosttime_old = GetServerTime ().AddSeconds (TIME_TO_NEXT_LIFE);	
 			}
 			else{
-				lifelosttime_old = lifelosttime_old.AddSeconds (TIME_TO_NEXT_LIFE);	
+				lifelosttime_old = lifelosttime.AddSeconds (TIME_TO_NEXT_LIFE);	
 			}		
 			
 		Save ();
@@ -462,7 +463,7 @@ public static class PlayerData
 		}
 	}
 
-	public static void LoadFacebookPicture(string UID)
+	public static void LoadFacebookPicture(string UID, bool retry = true)
 	{
 		if (!FB.IsLoggedIn) return;
 
@@ -479,8 +480,8 @@ public static class PlayerData
 			{	
 				FbDebug.Error(pictureResult.Error);
 				FbDebug.Error(pictureResult.ToString());
-				// On error the same request is retried immediately, with no limit and no delay.
-				LoadFacebookPicture(UID);
+				// On error the same request is retried once; the next login or start asks again.
+				if (retry) LoadFacebookPicture(UID, false);
 			}
 			else
 			{
@@ -650,10 +651,10 @@ public static class PlayerData
 		j["player"]["first_name"] = first_name;
         j["player"]["lives"].AsInt = lives;
         j["player"]["maxlives"].AsInt = maxlives;
-		// Dates are written with the current culture's DateTime.ToString(). Load() parses them
-		// back with Convert.ToDateTime in that same culture.
-		j["player"]["lifelosttime"] = lifelosttime.ToString();
-		j["player"]["lifelosttime_old"] = lifelosttime_old.ToString();
+		// Dates are written in one invariant form, so a change of the device's language or region
+		// does not change how Load() reads them back.
+		j["player"]["lifelosttime"] = lifelosttime.ToString(DATE_FORMAT, CultureInfo.InvariantCulture);
+		j["player"]["lifelosttime_old"] = lifelosttime_old.ToString(DATE_FORMAT, CultureInfo.InvariantCulture);
  		j["player"]["gold"].AsInt = gold;
 		
 
@@ -689,8 +690,8 @@ public static class PlayerData
 	            }
 	        }
 		}
-        j["player"]["gate_time"] = GateDate.ToString();
-	    j["player"]["pizza_claim"] = PizzaMenuController.LastClaimTime.ToString();
+        j["player"]["gate_time"] = GateDate.ToString(DATE_FORMAT, CultureInfo.InvariantCulture);
+	    j["player"]["pizza_claim"] = PizzaMenuController.LastClaimTime.ToString(DATE_FORMAT, CultureInfo.InvariantCulture);
 
         string data = j.ToString();
 			Debug.Log ("SAVEDATA: " + data);
@@ -732,12 +733,12 @@ public static class PlayerData
 			maxlives = N["player"]["maxlives"].AsInt;
 		}
 		if (N["player"]["lifelosttime"] != null) {
-			lifelosttime = Convert.ToDateTime (N ["player"] ["lifelosttime"]);
+			lifelosttime = ReadDate (N ["player"] ["lifelosttime"]);
 			
 		}
 		
 		if (N["player"]["lifelosttime_old"] != null) {
-			lifelosttime_old = Convert.ToDateTime (N ["player"] ["lifelosttime_old"]);
+			lifelosttime_old = ReadDate (N ["player"] ["lifelosttime_old"]);
 			// A pending refill time from LevelFailedBefore() that is later than the stored one
 			// costs one life, never going below 0, and becomes the refill time.
 			if(lifelosttime_old.Ticks > lifelosttime.Ticks){
@@ -801,10 +802,10 @@ public static class PlayerData
 		currentLevel = scores.Count + 1;
 		
 		if (N["player"]["gate_time"] != null) {
-			GateDate = DateTime.Parse (N ["player"]["gate_time"]);
+			GateDate = ReadDate (N ["player"]["gate_time"]);
 		}
 		if (N["player"]["pizza_claim"] != null) {
-			PizzaMenuController.LastClaimTime = DateTime.Parse (N ["player"]["pizza_claim"]);
+			PizzaMenuController.LastClaimTime = ReadDate (N ["player"]["pizza_claim"]);
 		}
 
 		// Totals are recomputed from scores. Stars use Common.getStars per level, not the stored
@@ -822,6 +823,20 @@ public static class PlayerData
 		return true;
 	}
 	
+	private const string DATE_FORMAT = "yyyy-MM-dd HH:mm:ss";
+
+	/// <summary>
+	/// A date in the form Save() writes; a save written before in the device culture's form still
+	/// reads in that culture, as it did.
+	/// </summary>
+	private static DateTime ReadDate(string text)
+	{
+		DateTime date;
+		if (DateTime.TryParseExact(text, DATE_FORMAT, CultureInfo.InvariantCulture, DateTimeStyles.None, out date))
+			return date;
+		return Convert.ToDateTime(text);
+	}
+
 	public static DateTime GetServerTime()
 	{
 		return DateTime.Now;

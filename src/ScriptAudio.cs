@@ -13,7 +13,7 @@ public static class ScriptAudio
 		
 		_audioObj.AddComponent<AudioListener>();
 		audioSource = _audioObj.AddComponent<AudioSource>();
-		_coroutineObject = _audioObj.AddComponent<MonoBehaviour>();
+		_coroutineObject = _audioObj.AddComponent<CoroutineRunner>();
 		Object.DontDestroyOnLoad(_audioObj);
 	}
 	

@@ -80,7 +80,7 @@ public static class ScriptLevelUpdater
 			{
 				GameObject _coroutineObject = new GameObject("LevelUpdater");
 				Object.DontDestroyOnLoad(_coroutineObject);
-				ScriptLevelUpdater._coroutineObject = _coroutineObject.AddComponent<MonoBehaviour>();
+				ScriptLevelUpdater._coroutineObject = _coroutineObject.AddComponent<CoroutineRunner>();
 			}
 			_coroutineObject.StartCoroutine(OpenUrl());
 		}

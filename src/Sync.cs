@@ -292,7 +292,7 @@ public class Sync : MonoBehaviour
 
     public void UpdatePlayerInventory(string UID, string Item, int Count)
     {
-        RemovePostOperation("UPI", Item);
+        PostDataOperations.RemoveAll(op => op.Command == "UPI" && op.P1 == UID && op.P2.StartsWith("{\"" + Item + "\":", StringComparison.Ordinal));
 
         SyncOP Operation = new SyncOP();
         Operation.Command = "UPI";

@@ -134,6 +134,18 @@ public class MapTests
 		Assert.Equal(LoadingScript.sceneType.Map, LoadingScript.prevScene);
 		Play.Frames(1);
 		Assert.Equal("sceneGame", Application.loadedLevelName);
+
+		// With lives short, the life is charged one beyond the refill time, whatever an earlier
+		// level left as the pending time.
+		Player(5, 6);
+		PlayerData.lifelosttime = DateTime.Now.AddSeconds(2 * 600);
+		Enter();
+		play = Part<PlayDialog>("DialogPlay");
+		Tap(6);
+		Play.Until(() => play.CurrentState == Dialog.State.On, 60);
+		Play.Click(play, "onPlayPressed");
+		Play.Until(() => Application.loadedLevelName == "sceneLoading", 60);
+		Assert.Equal(PlayerData.lifelosttime.AddSeconds(600), PlayerData.lifelosttime_old);
 	}
 
 	// P4: the info button of the play dialog hands over to the level-info dialog, which explains
@@ -172,7 +184,7 @@ public class MapTests
 		Assert.Equal(3, PlayerData.GetRequestsOfType(RequestData.REQUEST_SEND_UNLOCK, "19").Count);
 		Assert.Equal(3, gate.Players.Length);
 		Assert.Equal(DateTime.MinValue, PlayerData.GateDate);
-		Assert.Equal(DateTime.MinValue.ToString(), (string)Saved()["player"]["gate_time"]);
+		Assert.Equal("0001-01-01 00:00:00", (string)Saved()["player"]["gate_time"]);
 		Assert.Contains("ACHIEVEMENT_ID_GATE_1", Achievement.Unlocked);
 
 		Play.Until(() => gate.State == WayPointAttribs.PointState.Active, 300);

@@ -53,6 +53,7 @@ public class MenuTests
 		Assert.Equal(Common.BundleVersion, PlayerPrefs.GetString("appVer"));
 		Assert.NotNull(GameObject.Find("LevelUpdater"));
 		Assert.Same(Play.Field(menu, "music"), typeof(ScriptAudio).GetField("lastPlayedMusic", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null));
+		Assert.Same(Play.Field(menu, "music"), ((AudioSource)typeof(ScriptAudio).GetField("audioSource", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).clip);
 		// A first start offline runs the first-start block again on the next visit.
 		Play.SetStatic(typeof(SceneMenuController), "bFirstStart", true);
 		Host.Reachability = NetworkReachability.NotReachable;

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using UnityEngine;
 using System.Reflection;
@@ -46,5 +47,32 @@ public class SaveTests
 		RequestData request = Assert.IsType<RequestData>(Assert.Single(PlayerData.PlayerRequests));
 		Assert.Equal(new[] { "p1", "f1", "x" }, new[] { request.PlayerUID, request.FriendUID, request.Reserved });
 		Assert.Equal(RequestData.REQUEST_SEND_LIFE, request.Type);
+	}
+
+	// D1: a save made before the device's region changed loads back the same dates.
+	[Fact]
+	public void SavedDatesLoadBackAfterARegionChange()
+	{
+		CultureInfo culture = CultureInfo.CurrentCulture;
+		DateTime lostTime = new DateTime(2026, 3, 14, 5, 6, 7);
+		PlayerData.lifelosttime = lostTime;
+		PlayerData.lifelosttime_old = lostTime;
+		PlayerData.GateDate = lostTime.AddDays(-1);
+		PlayerData.scores.Clear();
+		PlayerData.dbStars.Clear();
+		try
+		{
+			CultureInfo.CurrentCulture = new CultureInfo("en-US");
+			PlayerData.Save();
+			PlayerData.lifelosttime = PlayerData.GateDate = DateTime.MinValue;
+			CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+			typeof(PlayerData).GetMethod("Load", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
+		}
+		finally
+		{
+			CultureInfo.CurrentCulture = culture;
+		}
+		Assert.Equal(lostTime, PlayerData.lifelosttime);
+		Assert.Equal(lostTime.AddDays(-1), PlayerData.GateDate);
 	}
 }

@@ -158,6 +158,21 @@ public class SocialTests : IDisposable
 		Assert.DoesNotContain(queued, op => op.Command == "LD" || op.Command == "UPG");
 	}
 
+	// D3: a second inventory update of an item replaces the queued one; other items keep theirs.
+	[Fact]
+	public void InventoryUpdateReplacesTheQueuedOneOfItsItem()
+	{
+		Sync sync = PlayerData.GetSyncScript();
+		sync.UpdatePlayerInventory("1001", "bomb", 1);
+		sync.UpdatePlayerInventory("1001", "freeze", 1);
+		sync.UpdatePlayerInventory("1001", "bomb", 2);
+
+		List<SyncOP> queued = (List<SyncOP>)Play.Field(sync, "PostDataOperations");
+		List<string> items = queued.FindAll(op => op.Command == "UPI").ConvertAll(op => op.P2);
+		sync.RemovePostOperation("UPI");
+		Assert.Equal(new List<string> { "{\"freeze\":1}", "{\"bomb\":2}" }, items);
+	}
+
 	// D4: the first start asks the level server for levels newer than the saved version, keeps the
 	// version it is given, and a played level whose targets the new bundle changes keeps its stars
 	// on them; nothing changes offline or when the bundle holds no level.
@@ -286,6 +301,9 @@ public class SocialTests : IDisposable
 		Assert.Equal(Dialog.State.On, board.CurrentState);
 		Assert.Equal("DialogLeaderboards.Title1", ((SmartLocalization.Editor.LocalizedTextMesh)Play.Field(board, "TitleBottom")).LocalizedKey);
 		Assert.Equal("18", ((EasyFontTextMesh)Play.Field(rows.GetChild(0).GetComponent<LeaderboardFriendScript>(), "Cups")).Text);
+
+		// A rival, asked for its stars in a country as a board of every friend would, has none.
+		Assert.Equal(0, VirtualFriend.GetVirtualFriend(VirtualFriend.Character.Man).GetStarsInCountry(1));
 	}
 
 	// P12: accepting a friend's ask for a life or for a gate key sends one back and clears the ask.

@@ -123,6 +123,10 @@ public static class FB
 	// Runs the answers on the player loop; made again after the host drops every object.
 	static MonoBehaviour runner;
 
+	class Runner : MonoBehaviour
+	{
+	}
+
 	static void Answer(FacebookDelegate callback, FBResult result)
 	{
 		if (result.Error != null)
@@ -133,7 +137,7 @@ public static class FB
 		{
 			GameObject go = new GameObject("FB");
 			UnityEngine.Object.DontDestroyOnLoad(go);
-			runner = go.AddComponent<MonoBehaviour>();
+			runner = go.AddComponent<Runner>();
 		}
 		runner.StartCoroutine(NextFrame(callback, result));
 	}

@@ -150,6 +150,12 @@ namespace UnityEngine
 
 		public Component AddComponent(Type type)
 		{
+			// As the engine: the bare MonoBehaviour and abstract types are no scripts, so none is added.
+			if (type.IsAbstract || type == typeof(MonoBehaviour))
+			{
+				Debug.LogError("Cannot add component of type '" + type.Name + "' because it is abstract. Add component of type that is derived from '" + type.Name + "' instead.");
+				return null;
+			}
 			Component c = (Component)Activator.CreateInstance(type, true);
 			Engine.Attach(this, c);
 			if (placeholder)
