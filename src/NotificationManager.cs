@@ -40,14 +40,14 @@ public static class NotificationManager
 			break;
 		}
 
-		AndroidJavaClass UnityBridge = new AndroidJavaClass("com.melvifen.pizzaninjastory.UnityBridge");
+		using AndroidJavaClass UnityBridge = new AndroidJavaClass("com.melvifen.pizzaninjastory.UnityBridge");
 		// The enum's integer value is passed along with the text and the delay.
 		UnityBridge.CallStatic("createNotification", (int)type, title, message, secondsSinceNow);
 	}
 
 	public static void DestroyAll()
 	{
-		AndroidJavaClass UnityBridge = new AndroidJavaClass("com.melvifen.pizzaninjastory.UnityBridge");
+		using AndroidJavaClass UnityBridge = new AndroidJavaClass("com.melvifen.pizzaninjastory.UnityBridge");
 		UnityBridge.CallStatic("destroyAllNotifications");
 	}
 }

@@ -711,6 +711,8 @@ public static class PlayerData
 		data = Common.Decrypt (data, "SAVE_DATA_KEY");
 		
 		var N = JSONNode.Parse(data);
+		if (N == null)
+			return false;
 		// Every field is optional. A missing key leaves the static default in place.
 		if (N["player"]["uid"] != null)
 		{

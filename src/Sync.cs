@@ -438,10 +438,10 @@ public class Sync : MonoBehaviour
             OnFailure(HTTPRequest.exception.ToString());
 
             yield return new WaitForSeconds(1.0f);
-            NumberOfSynchronizeAttempts--;
             if(NumberOfSynchronizeAttempts > 0)
             {
                 Synchronize(OnSuccess, OnFailure);
+                yield break;
             }
 
             Syncing = false;
@@ -739,7 +739,7 @@ public class Sync : MonoBehaviour
         dataString = Common.Decrypt(dataString, "ENCRYPTION_KEY_PLACEHOLDER");
 
         SimpleJSON.JSONNode Data = SimpleJSON.JSONNode.Parse(dataString);
-        if (Data["c"] != null)
+        if (Data != null && Data["c"] != null)
         {
             for (int i = 0; i < Data["c"].Count; i++)
             {

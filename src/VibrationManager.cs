@@ -6,12 +6,12 @@ using UnityEngine;
 public static class VibrationManager {
 
 	public static void Vibrate(long millis) {
-		AndroidJavaClass jc = new AndroidJavaClass("com.melvifen.pizzaninjastory.UnityBridge");
+		using AndroidJavaClass jc = new AndroidJavaClass("com.melvifen.pizzaninjastory.UnityBridge");
 		jc.CallStatic("vibrate", millis);
 	}
 
 	public static void VibratePattern(long[] pattern) {
-		AndroidJavaClass jc = new AndroidJavaClass("com.melvifen.pizzaninjastory.UnityBridge");
+		using AndroidJavaClass jc = new AndroidJavaClass("com.melvifen.pizzaninjastory.UnityBridge");
 		jc.CallStatic("vibratePattern", pattern);
 	}
 }

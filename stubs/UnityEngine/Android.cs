@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public class AndroidJavaClass
+	public class AndroidJavaClass : IDisposable
 	{
 		// Every CallStatic made: class name, method name and arguments.
 		public static readonly List<KeyValuePair<string, object[]>> Calls = new List<KeyValuePair<string, object[]>>();
@@ -18,6 +18,10 @@ namespace UnityEngine
 		public void CallStatic(string methodName, params object[] args)
 		{
 			Calls.Add(new KeyValuePair<string, object[]>(className + "." + methodName, args));
+		}
+
+		public void Dispose()
+		{
 		}
 	}
 }
