@@ -54,6 +54,7 @@ public class FriendListArea : Area {
     /// </param>
     public void Init(int level) {
         this.level = level;
+        this.skipAnim = false;
         // The handler is added on every Init, so calling Init again adds a further subscription
         // and AnimPlayer starts once per subscription.
         OnStatusChanged += new OnStatusChangedEventHandler(OnAreaStatusChanged);

@@ -605,7 +605,7 @@ public class LevelController : MonoBehaviour
         this.bonusFreedomEffect = FindObjectOfType<ScriptBonusFreedom>();
         this.bonusFrenzyEffect = FindObjectOfType<ScriptBonusFrenzy>();
 
-        bonusFrenzyEffect.Enviroment = EnviromentType.Australia;
+        bonusFrenzyEffect.Enviroment = this.Enviroment;
 
         Background = FindObjectOfType<ScriptBackground>();
         // Formations and bonuses stay paused from Init until the background reports that its
@@ -1071,6 +1071,8 @@ public class LevelController : MonoBehaviour
             {
                 Debug.LogError("Nie je co vyhadzovat!");
                 isPausedFormations = true;
+                while (isPausedFormations)
+                    yield return null;
             }
             leaveWavesWithGroupZero = true;
         }

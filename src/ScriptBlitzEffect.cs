@@ -176,6 +176,10 @@ public class ScriptBlitzEffect : MonoBehaviour
                     }
                 }
             }
+            else if (this.timeToElapse <= 0f)
+            {
+                this.Break();
+            }
         }
     }
 

@@ -965,15 +965,15 @@ public class ScriptCook : MonoBehaviour
             float rw = GetIconWidth();
             float rh = GetIconHeight();
 
-            // Both branches produce the same size: text width plus 75 plus the widest icon, by the
-            // tallest icon plus 64. Text taller than the icon does not grow the bubble.
+            // Text width plus 75 plus the widest icon, by the taller of the text and the tallest
+            // icon plus 64.
             if (estimatedBounds.size.y < rh)
             {
                 dim = new Vector2(estimatedBounds.size.x + 75f + rw, rh + 64f);
             }
             else
             {
-                dim = new Vector2(estimatedBounds.size.x + 75f + rw, rh + 64f);
+                dim = new Vector2(estimatedBounds.size.x + 75f + rw, estimatedBounds.size.y + 64f);
             }
 
             float bx = 0f;
@@ -1200,7 +1200,7 @@ public class ScriptCook : MonoBehaviour
 
         ScriptAudio.PlaySound(SoundBubbleOff);
 
-        if (BubbleList[CurrentTextIndex].isLevelDoneBubble)
+        if (BubbleList[last ? CurrentTextIndex : CurrentTextIndex - 1].isLevelDoneBubble)
         {
             for (float t = 0.0f; t < 1.0f; t += 3.0f * Time.deltaTime)
             {

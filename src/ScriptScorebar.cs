@@ -52,7 +52,7 @@ public class ScriptScorebar : MonoBehaviour
             return target;
         }
         // Setting a positive target arms completion; setting zero or less never disarms it, so
-        // only Init followed by reaching the target turns it off.
+        // only Init or reaching the target turns it off.
         set
         {
             target = value;
@@ -73,8 +73,7 @@ public class ScriptScorebar : MonoBehaviour
         {
             return score;
         }
-        // Only increases are accepted, so setting a lower score is ignored; Init relies on score
-        // already being 0 or less for Score = 0 to do nothing.
+        // Only increases are accepted, so setting a lower score is ignored; Init resets the field.
         set
         {
             if (value > score)
@@ -214,6 +213,7 @@ public class ScriptScorebar : MonoBehaviour
     public void Init(int topScore, int target = 0)
     {
         TopScore = topScore;
+        Enabled = false;
         Target = target;
 
         if (target > 0)
@@ -226,7 +226,7 @@ public class ScriptScorebar : MonoBehaviour
         }
 
         BonusScore = 0;
-        Score = 0;
+        score = 0;
         CurrentScore = 0;
     }
 

@@ -30,9 +30,9 @@ public class TutorialHand : MonoBehaviour {
     public void Show(Vector3 Position, bool Reverse = false) {
         gameObject.SetActive(true);
         this.Reverse = Reverse;
-        // Clearing move lets the AnimHand loop run again; a loop already running is not stopped
-        // here.
+        // Clearing move lets the AnimHand loop run again; a loop already running is stopped here.
         move = false;
+        StopAllCoroutines();
 
         StartPos = new Vector3(Position.x + 10f + SpriteHand.GetComponent<Renderer>().bounds.size.x / 2f,
                                Position.y - 50f - SpriteHand.GetComponent<Renderer>().bounds.size.y / 2f,
@@ -159,8 +159,10 @@ public class TutorialHand : MonoBehaviour {
 
             touchRing.transform.localScale = Vector3.one;
             touchRing.color = ringFinalColor;
-            // This pause uses scaled time, so while Time.timeScale is zero the loop stops here.
-            yield return new WaitForSeconds(0.40f);
+            // This pause uses real time too, so the loop sees move while Time.timeScale is zero.
+            for (float t = 0; t < 0.40f; t += Common.realDeltaTime) {
+                yield return null;
+            }
 
             touchRing.gameObject.SetActive(false);
         }

@@ -16,14 +16,16 @@ public class tk2dAnimationAdapter : MonoBehaviour {
 		sprite = GetComponent<tk2dBaseSprite>();
 		textMesh = GetComponent<tk2dTextMesh> ();
 
-		// Seeds color from the component so the first Update keeps it. A text mesh overrides a
-		// sprite's color; scale is not seeded.
+		// Seeds color and scale from the component so the first Update keeps them. A text mesh
+		// overrides a sprite's values.
 		if (sprite != null) {
 			color = sprite.color;
+			scale = sprite.scale;
 		}
 
 		if (textMesh != null) {
 			color = textMesh.color;
+			scale = textMesh.scale;
 		}
 	}
 	

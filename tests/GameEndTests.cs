@@ -132,6 +132,7 @@ public class GameEndTests : IDisposable
 		int left = level.Countbar.LevelCount;
 		Assert.True(left > 0);
 		Play.Until(() => level.bonusFrenzyEffect.gameObject.activeSelf, 600);
+		Assert.Equal(level.Enviroment, level.bonusFrenzyEffect.Enviroment);
 
 		LevelCompletedDialog completed = AwaitCompleted();
 		int score = level.ScoreBar.Score;
@@ -154,6 +155,25 @@ public class GameEndTests : IDisposable
 		ReloadSave();
 		Assert.Equal(score, PlayerData.scores[8]);
 		Assert.Equal(Common.getStars(9, score), PlayerData.dbStars[8]);
+	}
+
+	// G9: the ranking's count-up can be skipped each time the ranking is set up.
+	[Fact]
+	public void TheRankingsCountUpCanBeSkippedEachTimeItIsSetUp()
+	{
+		Play.StartLevel(2);
+		FriendListArea ranking = Play.Field<FriendListArea>(Game, "friendListArea");
+		int skipped = 0;
+		ranking.OnAnimationEnded += result => skipped++;
+		for (int i = 1; i <= 2; i++)
+		{
+			ranking.Init(2);
+			ranking.Show();
+			Play.Until(() => ranking.CurrentState == Area.State.On, 60);
+			ranking.StartChangePositionAnimation(500);
+			ranking.SkipAnimation();
+			Assert.Equal(i, skipped);
+		}
 	}
 
 	// G10: a level lost on its mode's rule ends in the failed dialog with that reason (the count's
@@ -262,6 +282,28 @@ public class GameEndTests : IDisposable
 			Assert.Equal(next, LevelController.SINGLETON.LevelNumber);
 		}
 		Assert.DoesNotContain(Host.Errors, e => e.Contains("Exception"));
+	}
+
+	// G13: the cook's bubble with an icon is as tall as its text needs; a tap hides the bubble shown
+	// and brings on the next, here the level-done bubble.
+	[Fact]
+	public void TheCookSizesABubbleToItsTextAndATapHidesTheBubbleShown()
+	{
+		Play.StartLevel(2);
+		ScriptCook cook = Play.Field<ScriptCook>(Game, "tutorialKuchar");
+		tk2dSlicedSprite bubble = Play.Field<tk2dSlicedSprite>(cook, "SpriteBubble");
+		tk2dSlicedSprite levelBubble = Play.Field<tk2dSlicedSprite>(cook, "SpriteBubbleLevel");
+		cook.Init(ScriptCook.Type.Tutorial);
+		cook.AddBubble("Slice\nthe\nwhole\norder!", new[] { new ScriptCook.BubbleIcon("tutorial_combo") });
+		cook.AddLevelDoneBubble("Well done", 2);
+		cook.ShowCook();
+		Play.Until(() => cook.CurrentState == ScriptCook.State.On, 600);
+		Assert.True(bubble.dimensions.y > 4 * Play.Field<LocalizedTextMesh>(cook, "textMesh").characterSize);
+
+		Play.Click(cook, "HideCook");
+		Play.Until(() => cook.CurrentState == ScriptCook.State.On, 600);
+		Assert.False(bubble.gameObject.activeSelf);
+		Assert.True(levelBubble.gameObject.activeSelf);
 	}
 
 	// G13: on the level the player has reached, its cook tip comes first (a tap sends it off); then

@@ -1,5 +1,8 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
+using System.Reflection;
+using System.Threading.Tasks;
 using UnityEngine;
 using Xunit;
 
@@ -40,6 +43,41 @@ public class GameTests
 			Assert.Equal(mode == LevelController.ModeType.Target || mode == LevelController.ModeType.Count ? level.ScoreTarget : 0, level.ScoreBar.Target);
 			Assert.DoesNotContain(Host.Errors, e => e.Contains("Exception"));
 		}
+	}
+
+	// G1: a level of no waves has nothing to throw: its formations pause and the game goes on.
+	[Fact]
+	public void ALevelWithoutWavesPausesItsFormations()
+	{
+		LevelController level = Play.StartLevel(2);
+		FieldInfo waves = typeof(LevelController).GetField("waves", BindingFlags.NonPublic | BindingFlags.Instance);
+		object given = waves.GetValue(level);
+		waves.SetValue(level, new Wave[0]);
+		IEnumerator thrower = (IEnumerator)typeof(LevelController).GetMethod("FormationController", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(level, null);
+		bool yielded = Task.Run(() => thrower.MoveNext()).Wait(3000);
+		// With its waves back, a pass that spins on comes to a wait.
+		waves.SetValue(level, given);
+		Assert.True(yielded);
+		Assert.True(level.isPausedFormations);
+	}
+
+	// G1: the score bar set up again starts from zero with no target of before.
+	[Fact]
+	public void ScoreBarSetUpAgainStartsFromZeroWithoutTheOldTarget()
+	{
+		LevelController level = Play.StartLevel(2);
+		Play.Cut(Play.Await(m => true));
+		Play.Frames(5);
+		Assert.Equal(10, Score);
+		int completed = 0;
+		level.ScoreBar.OnTargetCompleted += bar => completed++;
+
+		level.ScoreBar.Init(0);
+		Assert.Equal(0, Score);
+		Play.Cut(Play.Await(m => true));
+		Play.Frames(5);
+		Assert.Equal(10, Score);
+		Assert.Equal(0, completed);
 	}
 
 	// G2: a swipe across a flying item splits it and scores ScorePerItem.
@@ -98,6 +136,23 @@ public class GameTests
 			Assert.Equal(combo * 3 / 9, chain.Level);
 		}
 		Assert.DoesNotContain(Host.Errors, e => e.Contains("Exception"));
+	}
+
+	// G3: a chain still below its first level runs out too: 6 seconds after its combo its items
+	// are gone and it counts as lost.
+	[Fact]
+	public void AChainBelowItsFirstLevelRunsOut()
+	{
+		Play.StartLevel(3);
+		ScriptBlitzEffect chain = Play.Find<ScriptBlitzEffect>();
+		List<ScriptModel> row = AwaitRow();
+		Play.Swipe(row[0].transform.position + Vector3.left * 120f, row[2].transform.position + Vector3.right * 120f);
+		Play.Frames(20);
+		Assert.Equal(3, chain.ItemsInChain);
+		Play.Frames(5 * 60);
+		Assert.Equal(3, chain.ItemsInChain);
+		Play.Until(() => chain.ItemsInChain == 0, 90);
+		Assert.Equal(1, chain.ChainLostCounter);
 	}
 
 	// G4: with the Deflect ability the first cut bomb is knocked away and play goes on; the next

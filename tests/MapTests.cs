@@ -243,6 +243,23 @@ public class MapTests
 		Assert.Equal(1, PlayerPrefs.GetInt("rate6"));
 	}
 
+	// P6: the tutorial hand shown again while it taps starts its tap over, alone: the ring comes
+	// up once the hand has risen, about 0.83 s after the second show.
+	[Fact]
+	public void TheTutorialHandShownAgainTapsOnce()
+	{
+		Player(5, 6);
+		Enter();
+		TutorialHand hand = Play.Field<TutorialHand>(Part<TutorialScript>("Tutorial"), "Hand");
+		GameObject ring = Play.Field<tk2dSprite>(hand, "touchRing").gameObject;
+		hand.Show(Vector3.zero);
+		Play.Frames(20);
+		hand.Show(Vector3.zero);
+		float shown = Time.realtimeSinceStartup;
+		Play.Until(() => ring.activeSelf, 120);
+		Assert.InRange(Time.realtimeSinceStartup - shown, 0.8f, 0.9f);
+	}
+
 	// What a player does with a tutorial on the map: taps the cook away, closes the dialog it
 	// opens, taps what the hand points at (the level, the sword's tile, its upgrade, its X), opens
 	// the sword from the play dialog, taps the level a pending tutorial waits on.
