@@ -55,8 +55,9 @@ public class FriendListArea : Area {
     public void Init(int level) {
         this.level = level;
         this.skipAnim = false;
-        // The handler is added on every Init, so calling Init again adds a further subscription
-        // and AnimPlayer starts once per subscription.
+        // The handler is removed before it is added, so calling Init again keeps one subscription
+        // and AnimPlayer starts once.
+        OnStatusChanged -= new OnStatusChangedEventHandler(OnAreaStatusChanged);
         OnStatusChanged += new OnStatusChangedEventHandler(OnAreaStatusChanged);
         if (this.Players == null) {
             this.Players = new List<FriendListAreaPlayer>();
@@ -318,9 +319,9 @@ public class FriendListArea : Area {
             }
             float ScreenHeight = UnityEngine.Camera.main.GetComponent<tk2dCamera>().ScreenExtents.height;
             
-            // SpawningPosition.y has dropped 95 per row, so its negation gives the content height;
-            // 258 and 30 allow for the header area and a bottom margin.
-            t2dScroll.ContentLength = (-1.0f * SpawningPosition.y) - (ScreenHeight - this.WoodTop.GetComponent<Renderer>().bounds.size.y - this.WoodBottom.GetComponent<Renderer>().bounds.size.y - 258);
+            // The rows take 95 units each; 258 and 30 allow for the header area and a bottom
+            // margin.
+            t2dScroll.ContentLength = LengthOfContent - (ScreenHeight - this.WoodTop.GetComponent<Renderer>().bounds.size.y - this.WoodBottom.GetComponent<Renderer>().bounds.size.y - 258);
             t2dScroll.ContentLength += 30.0f;       // add some more length to the scrollable area
             t2dScroll.Value = 0f;
         }

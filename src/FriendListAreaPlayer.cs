@@ -186,9 +186,8 @@ public class FriendListAreaPlayer : MonoBehaviour
 		float	startTime = Time.realtimeSinceStartup;
 
 		// Real time is used so the animation still runs with Time.timeScale at zero; the 1.5
-		// factor keeps it under about 0.67 s, and t is added to, not set, so it speeds up and
-		// often ends sooner.
-		for ( float t = 0; t < 1; t += 1.5f * (Time.realtimeSinceStartup - startTime) )
+		// factor makes it last about 0.67 s.
+		for ( float t = 0; t < 1; t = 1.5f * (Time.realtimeSinceStartup - startTime) )
 		{
 			obj.localScale = myTween.easeOutBack( Vector3.zero, finalScale, t );
 			yield return null;
@@ -201,7 +200,7 @@ public class FriendListAreaPlayer : MonoBehaviour
 	{
 		float	startTime = Time.realtimeSinceStartup;
 
-		for ( float t = 0; t < 1; t += 1.5f * (Time.realtimeSinceStartup - startTime) )
+		for ( float t = 0; t < 1; t = 1.5f * (Time.realtimeSinceStartup - startTime) )
 		{
 			obj.localScale = Vector3.Lerp( Vector3.one, Vector3.zero, t );
 			yield return null;

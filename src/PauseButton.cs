@@ -5,12 +5,14 @@ public class PauseButton : MonoBehaviour {
 	
 	public void Show()
 	{
+		StopAllCoroutines();
 		if (gameObject.activeSelf)
 			StartCoroutine( AnimShow() );
 	}
 	
 	public void Hide()
 	{
+		StopAllCoroutines();
 		if (gameObject.activeSelf)
 			StartCoroutine( AnimHide() );
 	}

@@ -317,8 +317,7 @@ public class ScriptText : MonoBehaviour
         Vector3 finalPosition = transform.position;
         Vector3 startPosition = new Vector3(movePosition.x, movePosition.y, transform.position.z);
 
-        // This show animation uses hideDuration, not showDuration.
-        for (float t = 0; t < 1; t = (Time.realtimeSinceStartup-startTime) / hideDuration)
+        for (float t = 0; t < 1; t = (Time.realtimeSinceStartup-startTime) / showDuration)
         {
             transform.localScale = Vector3.Lerp(Vector3.zero, Vector3.one, t);
             // Flies in from movePosition in world space, keeping the current z.

@@ -57,9 +57,8 @@ public class TextController : MonoBehaviour
             // means the boxes intersect.
             Vector2 sumSize = (scriptText.GetComponent<Collider2D>() as BoxCollider2D).size/2 +
                               (text.GetComponent<Collider2D>() as BoxCollider2D).size/2;
-            // Distance uses the new popup's spawn position, not the adjusted one, so a later shift
-            // can move it onto an earlier one.
-            Vector3 distance = scriptText.transform.position - text.transform.position;
+            // Distance uses the position as adjusted so far, so each test sees earlier shifts.
+            Vector3 distance = fixPosition - text.transform.position;
             Vector2 intersectSize = new Vector2(sumSize.x - Mathf.Abs(distance.x), sumSize.y - Mathf.Abs(distance.y));
 
             if (intersectSize.x > 0 && intersectSize.y > 0)
