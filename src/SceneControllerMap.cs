@@ -268,8 +268,8 @@ public class SceneControllerMap : MonoBehaviour
 
 	private void setPlayerAvatar()
 	{
-		tk2dSprite component = Player.transform.FindChild("PictureLoading").GetComponent<tk2dSprite>();
-		PlayerData.CreatePlayerSprite(component, PlayerData.uid);
+		tk2dSprite pictureSprite = Player.transform.FindChild("PictureLoading").GetComponent<tk2dSprite>();
+		PlayerData.CreatePlayerSprite(pictureSprite, PlayerData.uid);
 	}
 
 	private void InitPlayerPosition()
@@ -500,24 +500,24 @@ public class SceneControllerMap : MonoBehaviour
 	{
 		if (startPos > endPos)
 		{
-			float t2 = startPos;
-			while (t2 > endPos)
+			float t = startPos;
+			while (t > endPos)
 			{
-				ScrollMap.Value = t2;
+				ScrollMap.Value = t;
 				yield return null;
 				// 0.2 per second, so a full 0↔1 scroll takes five seconds. The last value is not
 				// snapped to endPos.
-				t2 -= 0.2f * Time.deltaTime;
+				t -= 0.2f * Time.deltaTime;
 			}
 		}
 		else
 		{
-			float t2 = startPos;
-			while (t2 < endPos)
+			float t = startPos;
+			while (t < endPos)
 			{
-				ScrollMap.Value = t2;
+				ScrollMap.Value = t;
 				yield return null;
-				t2 += 0.2f * Time.deltaTime;
+				t += 0.2f * Time.deltaTime;
 			}
 		}
 	}
@@ -556,16 +556,16 @@ public class SceneControllerMap : MonoBehaviour
 	{
 		// Only the first four children take part, matching the four stacked slots laid out in
 		// SetFriendOnMap.
-		int num = clickedUIItem.transform.childCount;
-		if (num > 4)
+		int stackedFriends = clickedUIItem.transform.childCount;
+		if (stackedFriends > 4)
 		{
-			num = 4;
+			stackedFriends = 4;
 		}
-		for (int i = 0; i < num; i++)
+		for (int i = 0; i < stackedFriends; i++)
 		{
 			// Child 1 sits at local x 3 only in the collapsed stack set by SetFriendOnMap. Fanning
 			// starts only from that layout, so a tap during the animation does not restart it.
-			if (num > 1 && clickedUIItem.transform.GetChild(1).transform.localPosition.x == 3f)
+			if (stackedFriends > 1 && clickedUIItem.transform.GetChild(1).transform.localPosition.x == 3f)
 			{
 				if (i == 1)
 				{
@@ -668,20 +668,20 @@ public class SceneControllerMap : MonoBehaviour
 		ButtonAchievements.Show(ButtonAchievements.transform.localPosition.x);
 		// Buttons stack downward from -50 in steps of -90: leaderboard at -50, then pizza at -140
 		// and swords at -230 when unlocked.
-		int num = 0;
-		ButtonLeaderboard.Show(-50f + (float)num * -90f);
+		int shownButtons = 0;
+		ButtonLeaderboard.Show(-50f + (float)shownButtons * -90f);
 		if (PlayerData.CurrentLevel > PizzaMenuController.FIRST_PIZZAUNLOCKED)
 		{
-			num++;
-			ButtonPizzaMenu.Show(-50f + (float)num * -90f);
+			shownButtons++;
+			ButtonPizzaMenu.Show(-50f + (float)shownButtons * -90f);
 		}
 		// Swords appear only past the unlock level of the second feature in the list.
 		if (PlayerData.CurrentLevel > SwordController.GetFeatureList()[1].UnlockLevel)
 		{
-			num++;
-			ButtonSwords.Show(-50f + (float)num * -90f);
+			shownButtons++;
+			ButtonSwords.Show(-50f + (float)shownButtons * -90f);
 		}
-		num = 0;
+		shownButtons = 0;
 	}
 
 	private void OnPlayDialog(tk2dUIItem clickedUIItem)
@@ -757,25 +757,25 @@ public class SceneControllerMap : MonoBehaviour
 		requestData.PlayerUID = PlayerData.uid;
 		requestData.FriendUID = PlayerData.uid;
 		requestData.Type = 5;
-		int num = 0;
+		int keptPlayers = 0;
 		// Pads waypoint.Players to three slots with placeholder ids and sends one request per
-		// placeholder. With more than three players, num is 3 and nothing is added.
+		// placeholder. With more than three players, keptPlayers is 3 and nothing is added.
 		if (waypoint.Players.Length > 3)
 		{
-			num = 3;
+			keptPlayers = 3;
 		}
 		else
 		{
-			num = waypoint.Players.Length;
-			string[] array = new string[num];
-			for (int i = 0; i < num; i++)
+			keptPlayers = waypoint.Players.Length;
+			string[] oldPlayers = new string[keptPlayers];
+			for (int i = 0; i < keptPlayers; i++)
 			{
-				array[i] = waypoint.Players[i];
+				oldPlayers[i] = waypoint.Players[i];
 			}
 			waypoint.Players = new string[3];
-			for (int j = 0; j < num; j++)
+			for (int j = 0; j < keptPlayers; j++)
 			{
-				waypoint.Players[j] = array[j];
+				waypoint.Players[j] = oldPlayers[j];
 			}
 		}
 		// An empty array survives the copy above with length 3 already. This only matters if
@@ -786,7 +786,7 @@ public class SceneControllerMap : MonoBehaviour
 		}
 		// Fills from the end, so with one real player the slots become [player, "2", "1"].
 		// Requests use the player's own uid as friend and type 5.
-		for (int k = 1; k <= 3 - num; k++)
+		for (int k = 1; k <= 3 - keptPlayers; k++)
 		{
 			waypoint.Players[3 - k] = string.Empty + k;
 			PlayerData.SendRequest(string.Empty + k, requestData.FriendUID, requestData.Type, PlayerData.currentLevel.ToString());
@@ -904,18 +904,18 @@ public class SceneControllerMap : MonoBehaviour
 		// and is not the last waypoint.
 		if (PlayerData.currentLevel > 127)
 		{
-			WayPointAttribs wayPoint = WayPointsControllerScript.GetWayPoint(127);
-			if (!wayPoint.IsOpen())
+			WayPointAttribs lastWayPoint = WayPointsControllerScript.GetWayPoint(127);
+			if (!lastWayPoint.IsOpen())
 			{
-				return !wayPoint.IsLast();
+				return !lastWayPoint.IsLast();
 			}
 		}
 		else
 		{
-			WayPointAttribs wayPoint2 = WayPointsControllerScript.GetWayPoint(PlayerData.currentLevel);
-			if (!wayPoint2.IsOpen())
+			WayPointAttribs currentWayPoint = WayPointsControllerScript.GetWayPoint(PlayerData.currentLevel);
+			if (!currentWayPoint.IsOpen())
 			{
-				return !wayPoint2.IsLast();
+				return !currentWayPoint.IsLast();
 			}
 		}
 		return false;
@@ -925,23 +925,23 @@ public class SceneControllerMap : MonoBehaviour
 	{
 		// Level - 1 is the level just finished. Its box closes while Level is the one to scroll
 		// to.
-		WayPointAttribs wayPoint = WayPointsControllerScript.GetWayPoint(Level - 1);
-		WayPointAttribs wayPoint2 = WayPointsControllerScript.GetWayPoint(Level);
-		if (wayPoint2.gameObject == null)
+		WayPointAttribs finishedWayPoint = WayPointsControllerScript.GetWayPoint(Level - 1);
+		WayPointAttribs nextWayPoint = WayPointsControllerScript.GetWayPoint(Level);
+		if (nextWayPoint.gameObject == null)
 		{
-			wayPoint2 = wayPoint;
+			nextWayPoint = finishedWayPoint;
 		}
 		// The last waypoint has no next level, so the end-of-map sequence runs instead.
-		if (!wayPoint2.IsLast())
+		if (!nextWayPoint.IsLast())
 		{
-			if (!wayPoint2.IsOpen())
+			if (!nextWayPoint.IsOpen())
 			{
 				Debug.Log("GateIsLocked!");
 				StartCoroutine(StarParticleAnim(Level - 1));
 			}
 			else
 			{
-				ScrollMapTo(wayPoint2.transform.position.y);
+				ScrollMapTo(nextWayPoint.transform.position.y);
 				StartCoroutine(StarParticleAnim(Level - 1));
 			}
 		}
@@ -964,9 +964,9 @@ public class SceneControllerMap : MonoBehaviour
 		// ignored.
 		if (!(Position < 0f))
 		{
-			tk2dUIScrollableArea component = ScrollMap.GetComponent<tk2dUIScrollableArea>();
-			float contentLength = component.ContentLength;
-			component.Value -= Position / contentLength;
+			tk2dUIScrollableArea scrollableArea = ScrollMap.GetComponent<tk2dUIScrollableArea>();
+			float contentLength = scrollableArea.ContentLength;
+			scrollableArea.Value -= Position / contentLength;
 		}
 	}
 
@@ -977,8 +977,8 @@ public class SceneControllerMap : MonoBehaviour
 		if (pos > 0f)
 		{
 			tk2dUIScrollableArea ScrollableArea = ScrollMap.GetComponent<tk2dUIScrollableArea>();
-			float Perc = ScrollableArea.ContentLength;
-			float endpos = ScrollableArea.Value - pos / Perc;
+			float contentLength = ScrollableArea.ContentLength;
+			float endpos = ScrollableArea.Value - pos / contentLength;
 			float t = ScrollableArea.Value;
 			while (t > endpos)
 			{
@@ -1031,11 +1031,11 @@ public class SceneControllerMap : MonoBehaviour
 
 	private void UnlockLevel(int Level)
 	{
-		GameObject gameObject = WayPointsControllerScript.GetWayPoint(Level).gameObject;
-		if (!(gameObject == null))
+		GameObject wayPointObject = WayPointsControllerScript.GetWayPoint(Level).gameObject;
+		if (!(wayPointObject == null))
 		{
-			WayPointAttribs component = gameObject.GetComponent<WayPointAttribs>();
-			GameObject playerPosition = component.PlayerPosition;
+			WayPointAttribs wayPoint = wayPointObject.GetComponent<WayPointAttribs>();
+			GameObject playerPosition = wayPoint.PlayerPosition;
 			StartCoroutine(MovePlayerToPos(Player.transform.position, playerPosition.transform.position));
 		}
 	}
@@ -1233,44 +1233,44 @@ public class SceneControllerMap : MonoBehaviour
 		}
 		for (int i = 0; i < count; i++)
 		{
-			GameObject gameObject;
+			GameObject wayPointObject;
 			// MaxLevel below 1 places the friend at level 1, above 126 at the last waypoint 127,
 			// otherwise on the level after their best one.
 			if (PlayerData.Friends[i].MaxLevel < 1)
 			{
-				gameObject = WayPointsControllerScript.GetWayPoint(1).gameObject;
+				wayPointObject = WayPointsControllerScript.GetWayPoint(1).gameObject;
 			}
 			else if (PlayerData.Friends[i].MaxLevel > 126)
 			{
-				gameObject = WayPointsControllerScript.GetWayPoint(127).gameObject;
+				wayPointObject = WayPointsControllerScript.GetWayPoint(127).gameObject;
 			}
 			else
 			{
-				gameObject = WayPointsControllerScript.GetWayPoint(PlayerData.Friends[i].MaxLevel + 1).gameObject;
+				wayPointObject = WayPointsControllerScript.GetWayPoint(PlayerData.Friends[i].MaxLevel + 1).gameObject;
 			}
-			GameObject gameObject2 = gameObject.transform.FindChild("FriendPos").gameObject;
-			tk2dUIItem component = gameObject2.GetComponent<tk2dUIItem>();
+			GameObject friendPos = wayPointObject.transform.FindChild("FriendPos").gameObject;
+			tk2dUIItem friendPosItem = friendPos.GetComponent<tk2dUIItem>();
 			// Subscribes once per slot, however many friends are placed here.
-			component.OnClickUIItem -= OnFriendOnMap;
-			component.OnClickUIItem += OnFriendOnMap;
-			GameObject gameObject3 = (GameObject)UnityEngine.Object.Instantiate(FriendOnMap.gameObject, gameObject2.transform.position, Quaternion.identity);
-			gameObject3.transform.parent = gameObject2.transform;
-			tk2dSprite component2 = gameObject3.transform.FindChild("PictureLoading").GetComponent<tk2dSprite>();
-			PlayerData.CreatePlayerSprite(component2, PlayerData.Friends[i].UID);
+			friendPosItem.OnClickUIItem -= OnFriendOnMap;
+			friendPosItem.OnClickUIItem += OnFriendOnMap;
+			GameObject friend = (GameObject)UnityEngine.Object.Instantiate(FriendOnMap.gameObject, friendPos.transform.position, Quaternion.identity);
+			friend.transform.parent = friendPos.transform;
+			tk2dSprite pictureSprite = friend.transform.FindChild("PictureLoading").GetComponent<tk2dSprite>();
+			PlayerData.CreatePlayerSprite(pictureSprite, PlayerData.Friends[i].UID);
 			// Re-lays every child of FriendPos on each added friend. The first four are offset by
 			// 3 per index on x, y and z from z = -100. The freshly added friend is hidden once the
 			// slot already holds four or more.
-			for (int j = 0; j < gameObject2.transform.childCount; j++)
+			for (int j = 0; j < friendPos.transform.childCount; j++)
 			{
 				if (j < 4)
 				{
-					GameObject gameObject4 = gameObject2.transform.GetChild(j).gameObject;
-					gameObject4.transform.localPosition = new Vector3(0f, 0f, -100f);
-					gameObject4.transform.localPosition = new Vector3(gameObject4.transform.localPosition.x + (float)(3 * j), gameObject4.transform.localPosition.y + (float)(3 * j), gameObject4.transform.localPosition.z + (float)(3 * j));
+					GameObject stackedFriend = friendPos.transform.GetChild(j).gameObject;
+					stackedFriend.transform.localPosition = new Vector3(0f, 0f, -100f);
+					stackedFriend.transform.localPosition = new Vector3(stackedFriend.transform.localPosition.x + (float)(3 * j), stackedFriend.transform.localPosition.y + (float)(3 * j), stackedFriend.transform.localPosition.z + (float)(3 * j));
 				}
 				else
 				{
-					gameObject3.gameObject.SetActive(value: false);
+					friend.gameObject.SetActive(value: false);
 				}
 			}
 		}
