@@ -669,17 +669,17 @@ public class SceneControllerMap : MonoBehaviour
 		// Buttons stack downward from -50 in steps of -90: leaderboard at -50, then pizza at -140
 		// and swords at -230 when unlocked.
 		int shownButtons = 0;
-		ButtonLeaderboard.Show(-50f + (float)shownButtons * -90f);
+		ButtonLeaderboard.Show(-50f + shownButtons * -90f);
 		if (PlayerData.CurrentLevel > PizzaMenuController.FIRST_PIZZAUNLOCKED)
 		{
 			shownButtons++;
-			ButtonPizzaMenu.Show(-50f + (float)shownButtons * -90f);
+			ButtonPizzaMenu.Show(-50f + shownButtons * -90f);
 		}
 		// Swords appear only past the unlock level of the second feature in the list.
 		if (PlayerData.CurrentLevel > SwordController.GetFeatureList()[1].UnlockLevel)
 		{
 			shownButtons++;
-			ButtonSwords.Show(-50f + (float)shownButtons * -90f);
+			ButtonSwords.Show(-50f + shownButtons * -90f);
 		}
 		shownButtons = 0;
 	}
@@ -1266,7 +1266,7 @@ public class SceneControllerMap : MonoBehaviour
 				{
 					GameObject stackedFriend = friendPos.transform.GetChild(j).gameObject;
 					stackedFriend.transform.localPosition = new Vector3(0f, 0f, -100f);
-					stackedFriend.transform.localPosition = new Vector3(stackedFriend.transform.localPosition.x + (float)(3 * j), stackedFriend.transform.localPosition.y + (float)(3 * j), stackedFriend.transform.localPosition.z + (float)(3 * j));
+					stackedFriend.transform.localPosition = new Vector3(stackedFriend.transform.localPosition.x + 3 * j, stackedFriend.transform.localPosition.y + 3 * j, stackedFriend.transform.localPosition.z + 3 * j);
 				}
 				else
 				{
