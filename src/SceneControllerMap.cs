@@ -436,8 +436,7 @@ public class SceneControllerMap : MonoBehaviour
 			wayPointAttribs = WayPointsControllerScript.GetWayPoint(level - 1);
 			wayPointAttribs.SetState(WayPointAttribs.PointState.Active);
 			wayPointAttribs = WayPointsControllerScript.GetWayPoint(level);
-			GameObject gatePlayerPosition = wayPointAttribs.GatePlayerPosition;
-			Player.transform.position = gatePlayerPosition.transform.position;
+			Player.transform.position = wayPointAttribs.GatePlayerPosition.transform.position;
 			ScrollMapTo(wayPointAttribs.transform.position.y);
 			for (int i = 1; i < level; i++)
 			{
@@ -454,8 +453,7 @@ public class SceneControllerMap : MonoBehaviour
 				wayPointAttribs.SetState(WayPointAttribs.PointState.Complete);
 			}
 			wayPointAttribs = WayPointsControllerScript.GetWayPoint(level);
-			GameObject playerPosition = wayPointAttribs.PlayerPosition;
-			Player.transform.position = playerPosition.transform.position;
+			Player.transform.position = wayPointAttribs.PlayerPosition.transform.position;
 			ScrollMapTo(wayPointAttribs.transform.position.y);
 		}
 	}
@@ -1035,8 +1033,7 @@ public class SceneControllerMap : MonoBehaviour
 		if (!(wayPointObject == null))
 		{
 			WayPointAttribs wayPoint = wayPointObject.GetComponent<WayPointAttribs>();
-			GameObject playerPosition = wayPoint.PlayerPosition;
-			StartCoroutine(MovePlayerToPos(Player.transform.position, playerPosition.transform.position));
+			StartCoroutine(MovePlayerToPos(Player.transform.position, wayPoint.PlayerPosition.transform.position));
 		}
 	}
 
@@ -1351,8 +1348,7 @@ public class SceneControllerMap : MonoBehaviour
 		}
 		else if (newFeatureDialog.CurrentState == Dialog.State.Off)
 		{
-			Dialog.Result resultState = newFeatureDialog.ResultState;
-			if (resultState == Dialog.Result.Close && Tutorial.ActualTutorialType == TutorialScript.TutorialType.SwordDialog)
+			if (newFeatureDialog.ResultState == Dialog.Result.Close && Tutorial.ActualTutorialType == TutorialScript.TutorialType.SwordDialog)
 			{
 				PanelGoldLives.ShowPanel();
 				Tutorial.NextState(TutorialScript.TutorialType.SwordDialog);
@@ -1395,10 +1391,9 @@ public class SceneControllerMap : MonoBehaviour
 
 	private void OnPanelSwordStateChange(SwordPanel panel)
 	{
-		bool value = false;
 		if (panel.CurrentState == SwordPanel.State.On)
 		{
-			HideMapItems(GoldLivesBar: value);
+			HideMapItems(GoldLivesBar: false);
 			if (Tutorial.IsSword)
 			{
 				Tutorial.StartSwordTutorial();
@@ -1437,8 +1432,7 @@ public class SceneControllerMap : MonoBehaviour
 		Dialog dialog = sender as Dialog;
 		if (dialog.CurrentState == Dialog.State.Off)
 		{
-			Dialog.Result resultState = dialog.ResultState;
-			if (resultState == Dialog.Result.Close && dialog.PrevDialog == null)
+			if (dialog.ResultState == Dialog.Result.Close && dialog.PrevDialog == null)
 			{
 				ShowMapItems(GoldLivesBar: true);
 			}
@@ -1550,9 +1544,8 @@ public class SceneControllerMap : MonoBehaviour
 		Dialog dialog = sender as Dialog;
 		if (dialog.CurrentState == Dialog.State.Off)
 		{
-			Dialog.Result resultState = dialog.ResultState;
 			// Buttons stay hidden when the sword panel is about to show.
-			if (resultState == Dialog.Result.Close && dialog.PrevDialog == null && !SwordPanel.ShouldShow)
+			if (dialog.ResultState == Dialog.Result.Close && dialog.PrevDialog == null && !SwordPanel.ShouldShow)
 			{
 				ShowMapItems(GoldLivesBar: true);
 			}
@@ -1673,8 +1666,7 @@ public class SceneControllerMap : MonoBehaviour
 		Dialog dialog = sender as Dialog;
 		if (dialog.CurrentState == Dialog.State.Off)
 		{
-			Dialog.Result resultState = dialog.ResultState;
-			if (resultState == Dialog.Result.Close && dialog.PrevDialog == null)
+			if (dialog.ResultState == Dialog.Result.Close && dialog.PrevDialog == null)
 			{
 				ShowMapItems(GoldLivesBar: true);
 			}
