@@ -418,7 +418,7 @@ public class SceneControllerMap : MonoBehaviour
 			SetFriendOnMap();
 		}
 		// Waypoints end at 127, so any higher level is treated as 127.
-		if (level > 126)
+		if (level > WayPointsController.LAST_LEVEL)
 		{
 			level = 127;
 		}
@@ -812,7 +812,7 @@ public class SceneControllerMap : MonoBehaviour
 	{
 		WayPointAttribs wayPoint = WayPointsControllerScript.GetWayPoint(level);
 		// The last waypoint and levels above 126 never open a window.
-		if (wayPoint.IsLast() || level > 126)
+		if (wayPoint.IsLast() || level > WayPointsController.LAST_LEVEL)
 		{
 			return;
 		}
@@ -1237,7 +1237,7 @@ public class SceneControllerMap : MonoBehaviour
 			{
 				wayPointObject = WayPointsControllerScript.GetWayPoint(1).gameObject;
 			}
-			else if (PlayerData.Friends[i].MaxLevel > 126)
+			else if (PlayerData.Friends[i].MaxLevel > WayPointsController.LAST_LEVEL)
 			{
 				wayPointObject = WayPointsControllerScript.GetWayPoint(127).gameObject;
 			}
