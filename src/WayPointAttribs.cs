@@ -396,19 +396,19 @@ public class WayPointAttribs : MonoBehaviour
 			return;
 		}
 		
-		int num;
+		int keyCount;
 		// The gate has three slots, so keys past the third are not drawn; slots with no key show
 		// the "off" icon.
 		if(Players.Length > 3)
 		{
-			num = 3;
+			keyCount = 3;
 		}
 		else
 		{
-			num = Players.Length;
+			keyCount = Players.Length;
 		}
 		
-		for(int i=0; i<num; i++)
+		for(int i=0; i<keyCount; i++)
 		{
 			// These ids show a plain "on" key icon instead of a friend photo.
 			if(Players[i] == "997" || Players[i] == "998" || Players[i] == "999" || Players[i] == "1" || Players[i] == "2" || Players[i] == "3")
@@ -426,7 +426,7 @@ public class WayPointAttribs : MonoBehaviour
 				PlayerData.CreatePlayerSprite(GatePart,Players[i]);	
 			}
 		}
-		for(int i=num; i<3; i++)
+		for(int i=keyCount; i<3; i++)
 		{
 			tk2dSprite GatePart = Lock.transform.FindChild("Gate").GetChild(i).GetComponent<tk2dSprite> ();
 			GatePart.gameObject.SetActive(false);
