@@ -249,11 +249,11 @@ public class TutorialScript : MonoBehaviour {
 
 		case TutorialType.PizzaMenu:
 			
-			int narbenNarbenForeverinoNarbogenioNarbogeni =  PlayerData.CurrentLevel-1;
+			int prevLevel =  PlayerData.CurrentLevel-1;
 			
 			// Must use the same CurrentLevel - 1 key as the check in InitTutorial, or the menu
 			// would show again.
-			PlayerPrefs.SetInt("tut_pizmnu"+narbenNarbenForeverinoNarbogenioNarbogeni,1);
+			PlayerPrefs.SetInt("tut_pizmnu"+prevLevel,1);
 			
 			ActualTutorialType = TutorialType.None;
 			
