@@ -520,7 +520,7 @@ public class PizzaMenuDialog : ScrollableDialog
             {
                 if(hourlyIncome > 0)
                 {
-                    if(PlayerPrefs.GetInt("opt_notifications", 1) == 1)
+                    if(PlayerPrefs.GetInt(SettingsDialog.KEY_NOTIFICATION, 1) == 1)
                     {
                         // Seconds until the store reaches 2880: at 75/h 38.4 hours. At 60/h and
                         // p = 0.5: 48 * 0.5 * 3600 = 86400 s.
