@@ -68,7 +68,7 @@ public class AskDialog : ScrollableDialog
 			{
 				string friendUID = data[i];
                 Debug.Log ("AskDialog.onlifesend");
-                PlayerData.SendRequest (PlayerData.uid, friendUID, 2, "");
+                PlayerData.SendRequest (PlayerData.uid, friendUID, RequestData.REQUEST_ASK_LIFE, "");
 				PlayerData.SentRequests = PlayerData.GetSentMessage();
 			}
 			Analytics.LogShareIntent("AskLifeDialog", 2, data.Length );
@@ -85,7 +85,7 @@ public class AskDialog : ScrollableDialog
 			{
 				string friendUID = data[i];
 				Debug.Log ("AskDialog.onasksent");
-				PlayerData.SendRequest (PlayerData.uid, friendUID, 4, PlayerData.currentLevel.ToString ());
+				PlayerData.SendRequest (PlayerData.uid, friendUID, RequestData.REQUEST_ASK_UNLOCK, PlayerData.currentLevel.ToString ());
 				PlayerData.SentRequests = PlayerData.GetSentMessage();
 			}
 			Analytics.LogShareIntent("AskLifeDialog", 4, data.Length);
@@ -159,14 +159,14 @@ public class AskDialog : ScrollableDialog
 			{
 				if (Type == TYPE_ASK_UNLOCK)
 				{
-					if (req.FriendUID == tempFriends[k].UID && req.Type == 4)
+					if (req.FriendUID == tempFriends[k].UID && req.Type == RequestData.REQUEST_ASK_UNLOCK)
 					{
 						tempFriends.RemoveAt(k);
 					}
 				}
 				else if (Type == TYPE_ASK_LIVES)
 				{
-					if (req.FriendUID == tempFriends[k].UID && req.Type == 2)
+					if (req.FriendUID == tempFriends[k].UID && req.Type == RequestData.REQUEST_ASK_LIFE)
 					{
 						tempFriends.RemoveAt(k);
 					}
@@ -196,7 +196,7 @@ public class AskDialog : ScrollableDialog
 				RequestData request = instance.GetComponent<RequestData>();
 				request.PlayerUID = PlayerData.uid;
 				request.FriendUID = tempFriends[j].UID;
-				request.Type = 3;
+				request.Type = RequestData.REQUEST_SEND_LIFE;
 
 
 				Debug.Log("FriendName " + friendName);
@@ -219,7 +219,7 @@ public class AskDialog : ScrollableDialog
 			RequestData request = instance.GetComponent<RequestData>();
 			request.PlayerUID = PlayerData.uid;
 			request.FriendUID = tempFriends[j].UID;
-			request.Type = 3;
+			request.Type = RequestData.REQUEST_SEND_LIFE;
 
 			Debug.Log("FriendName num+1 " + friendName);
 			SetMessageContent(avatar, nameText, tempFriends[j].UID, friendName, Title, Desc);
@@ -260,11 +260,11 @@ public class AskDialog : ScrollableDialog
 		request.FriendUID = PlayerData.Friends[counter].UID;
 		if (Type == TYPE_ASK_LIVES)
 		{
-			request.Type = 2;
+			request.Type = RequestData.REQUEST_ASK_LIFE;
 		}
 		else if (Type == TYPE_ASK_UNLOCK)
 		{
-			request.Type = 4;
+			request.Type = RequestData.REQUEST_ASK_UNLOCK;
 		}
 	}
 #endregion

@@ -150,6 +150,6 @@ public class InviteDialog : Dialog
         RequestData rd = Friend.GetComponent<RequestData>();
         rd.PlayerUID = PlayerData.uid;
         rd.FriendUID = FriendsList[counter].UID;
-        rd.Type = 1;
+        rd.Type = RequestData.REQUEST_INVITE;
     }
 }

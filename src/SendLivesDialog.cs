@@ -70,7 +70,7 @@ public class SendLivesDialog : ScrollableDialog
                 string to = data[i];
 
                 Debug.Log("Senndlifedialog.inlifesend");
-                PlayerData.SendRequest(PlayerData.uid, to, 3);
+                PlayerData.SendRequest(PlayerData.uid, to, RequestData.REQUEST_SEND_LIFE);
                 PlayerData.SentRequests = PlayerData.GetSentMessage();
             }
         }
@@ -147,7 +147,7 @@ public class SendLivesDialog : ScrollableDialog
 
             for (int m = 0; m < tmpFriends.Count; m++)
             {
-                if (tmpRD.FriendUID == tmpFriends[m].UID && tmpRD.Type == 3)
+                if (tmpRD.FriendUID == tmpFriends[m].UID && tmpRD.Type == RequestData.REQUEST_SEND_LIFE)
                 {
                     tmpFriends.RemoveAt(m);
                 }
@@ -184,7 +184,7 @@ public class SendLivesDialog : ScrollableDialog
 
                 tmpRequest.PlayerUID = PlayerData.uid;
                 tmpRequest.FriendUID = tmpFriends[j].UID;
-                tmpRequest.Type = 3;
+                tmpRequest.Type = RequestData.REQUEST_SEND_LIFE;
 
                 SetMessageContent(Avatar, Name, tmpFriends[j].UID, friendName);
 
@@ -210,7 +210,7 @@ public class SendLivesDialog : ScrollableDialog
 
             tmpRequest.PlayerUID = PlayerData.uid;
             tmpRequest.FriendUID = tmpFriends[j].UID;
-            tmpRequest.Type = 3;
+            tmpRequest.Type = RequestData.REQUEST_SEND_LIFE;
 
             SetMessageContent(Avatar, Name, tmpFriends[j].UID, friendName);
 

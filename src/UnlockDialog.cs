@@ -288,7 +288,7 @@ public class UnlockDialog : Dialog
         RequestData tmpRequest = new RequestData();
         tmpRequest.PlayerUID = PlayerData.uid;
         tmpRequest.FriendUID = PlayerData.uid;
-        tmpRequest.Type = 5;
+        tmpRequest.Type = RequestData.REQUEST_SEND_UNLOCK;
 
         PlayerData.SendRequest(unlNumber, tmpRequest.FriendUID, tmpRequest.Type, PlayerData.currentLevel.ToString());
     }
