@@ -176,10 +176,10 @@ public class AskDialog : ScrollableDialog
 		
 		
 		i = 0;
-		int friendCount = tempFriends.Count / 2;
-		Debug.Log("FriendCount " + friendCount.ToString());
+		int fullRows = tempFriends.Count / 2;
+		Debug.Log("FriendCount " + fullRows.ToString());
 		
-		for (i = 0; i < friendCount; i ++)
+		for (i = 0; i < fullRows; i ++)
 		{
 			contentLength += 75;
 			for (int k = 0; k < 2; k++)
@@ -210,8 +210,8 @@ public class AskDialog : ScrollableDialog
 		{
 			GameObject instance = (GameObject) Instantiate(FriendInstantiate, new Vector3(0, 0, 0), Quaternion.identity);
 			instance.transform.parent = ScrollableArea.transform;
-			instance.transform.localPosition = new Vector3(314, friendCount * -75, 0);
-			InviteObject.transform.localPosition = new Vector3(InviteObject.transform.localPosition.x, (friendCount - 1) * -75, InviteObject.transform.localPosition.z);
+			instance.transform.localPosition = new Vector3(314, fullRows * -75, 0);
+			InviteObject.transform.localPosition = new Vector3(InviteObject.transform.localPosition.x, (fullRows - 1) * -75, InviteObject.transform.localPosition.z);
 			tk2dSprite avatar = instance.transform.FindChild("Content").FindChild("Ramcek").FindChild("Avatar").GetComponent<tk2dSprite>();
 			EasyFontTextMesh nameText = instance.transform.FindChild("Content").FindChild("name").GetComponent<EasyFontTextMesh>();
 			string friendName = tempFriends[j].Name;

@@ -124,11 +124,11 @@ public class BuyDialog : Dialog {
 					Items[i].gameObject.SetActive(true);
 					Items[i].OnBuyPressed += OnBuyPressed;
 					int currentItemCount = GetCoinsAmount(purchasableItem);
-					int p = GetPercentageDiscount(currentItemCount, 
+					int discount = GetPercentageDiscount(currentItemCount, 
 					                 			  (float)purchasableItem.priceInLocalCurrency, 
 					                 			  GetCoinsAmount(Unibiller.AllPurchasableItems[0]), 
 					                 			  (float)Unibiller.AllPurchasableItems[0].priceInLocalCurrency);
-					Items[i].Init(i, purchasableItem.Id, currentItemCount, purchasableItem.localizedPriceString, p, GetValueUSD(purchasableItem));
+					Items[i].Init(i, purchasableItem.Id, currentItemCount, purchasableItem.localizedPriceString, discount, GetValueUSD(purchasableItem));
 					i++;
 				}
 			}

@@ -24,8 +24,8 @@ public class FacebookConnectMessage : MonoBehaviour
 		// left open behind the login flow.
 		if(Dialog.GetActiveDialog () is PlayDialog)
 		{
-			PlayDialog info = (PlayDialog)Dialog.GetActiveDialog();
-			info.onXPressed();
+			PlayDialog playDialog = (PlayDialog)Dialog.GetActiveDialog();
+			playDialog.onXPressed();
 		}
         SocialWrapper.Login(this.location);
 		// Stores where the login began so the later login handling can tell a map login from

@@ -136,7 +136,7 @@ public class MessageDialog : ScrollableDialog
 
     public void SetMessageList()
     {
-        int tmp_i = 0;
+        int contentLength = 0;
         // Iterates from the last request so the oldest is built first.
         for (int i = PlayerData.ReceivedRequests.Count - 1; i >= 0; i--) // start from end, which is the oldest item/friend
         {
@@ -144,29 +144,29 @@ public class MessageDialog : ScrollableDialog
             // after, e.g. six requests give 80 + 2*105 = 290.
             if (i == 3)
             {
-                tmp_i = tmp_i + 80;
+                contentLength = contentLength + 80;
             }
             else if (i > 3)
             {
-                tmp_i = tmp_i + 105;
+                contentLength = contentLength + 105;
             }
 
             Vector3 v = new Vector3(-7, 1148 + (PlayerData.ReceivedRequests.Count - 1 - i) * -105, -5);
-            GameObject merica = (GameObject)Instantiate(MessageInstantiate.gameObject, v, Quaternion.identity);
+            GameObject messageObject = (GameObject)Instantiate(MessageInstantiate.gameObject, v, Quaternion.identity);
             // Assign the message data
-            RequestData messageData = merica.AddComponent<RequestData>();
-            RequestData rd = PlayerData.ReceivedRequests[i] as RequestData;
-            messageData.PlayerUID = rd.PlayerUID;
-            messageData.FriendUID = rd.FriendUID;
-            messageData.Type = rd.Type;
-            messageData.Reserved = rd.Reserved;
+            RequestData messageData = messageObject.AddComponent<RequestData>();
+            RequestData receivedRequest = PlayerData.ReceivedRequests[i] as RequestData;
+            messageData.PlayerUID = receivedRequest.PlayerUID;
+            messageData.FriendUID = receivedRequest.FriendUID;
+            messageData.Type = receivedRequest.Type;
+            messageData.Reserved = receivedRequest.Reserved;
 
             // Parent the item to scrollable area
-            merica.name = "Message" + (i - PlayerData.ReceivedRequests.Count);
-            merica.transform.parent = ScrollableArea.transform;
+            messageObject.name = "Message" + (i - PlayerData.ReceivedRequests.Count);
+            messageObject.transform.parent = ScrollableArea.transform;
             // Row y is its list index times -105, overriding the instantiation position.
-            merica.transform.localPosition = new Vector3(33, i * -105, -5);
-            GameObject content = merica.transform.FindChild("Content").gameObject;
+            messageObject.transform.localPosition = new Vector3(33, i * -105, -5);
+            GameObject content = messageObject.transform.FindChild("Content").gameObject;
 
             // Variables for displaying data
             tk2dSprite spriteReason = content.transform.FindChild("SpriteReason").GetComponent<tk2dSprite>();
@@ -196,15 +196,15 @@ public class MessageDialog : ScrollableDialog
                 content.transform.FindChild("Time").gameObject.SetActive(true);
                 content.transform.GetComponent<Collider>().enabled = false;
                 // Removing the toggle makes OnAcceptClick and OnCheckAllClick skip this row.
-                Destroy(merica.GetComponent<tk2dUIToggleControl>());
+                Destroy(messageObject.GetComponent<tk2dUIToggleControl>());
             }
             // Person still waits for the help, so this is more for UI
-            string nameNumber = PlayerData.getFriendsByUID(messageData.PlayerUID).Name;
-            SetMessageContent(messageData.Type, spriteAvatar, spriteTitle, spriteDescription, spriteReason, spriteRamcek, messageData.PlayerUID, nameNumber);
+            string friendName = PlayerData.getFriendsByUID(messageData.PlayerUID).Name;
+            SetMessageContent(messageData.Type, spriteAvatar, spriteTitle, spriteDescription, spriteReason, spriteRamcek, messageData.PlayerUID, friendName);
 
         }
-        Scroll.ContentLength = tmp_i;
-        InitMaskSizes(tmp_i);
+        Scroll.ContentLength = contentLength;
+        InitMaskSizes(contentLength);
         // Resetting then calling OnCheckAllClick leaves every open request checked by default.
         isCheckAllClicked = false;
         OnCheckAllClick();
@@ -215,44 +215,44 @@ public class MessageDialog : ScrollableDialog
     /// </summary>
     private string GetMessageTitle(int type)
     {
-        string s = String.Empty;
+        string title = String.Empty;
         switch (type)
         {
             case (int)RequestType.Share:
                 break;
             case (int)RequestType.AskLife:
-                s = SmartLocalization.LanguageManager.Instance.GetTextValue("DialogMessages.Message.Title.AskLife");
+                title = SmartLocalization.LanguageManager.Instance.GetTextValue("DialogMessages.Message.Title.AskLife");
                 break;
             case (int)RequestType.SendLife:
-                s = SmartLocalization.LanguageManager.Instance.GetTextValue("DialogMessages.Message.Title.SendLife");
+                title = SmartLocalization.LanguageManager.Instance.GetTextValue("DialogMessages.Message.Title.SendLife");
                 break;
             case (int)RequestType.AskForUnlocks:
-                s = SmartLocalization.LanguageManager.Instance.GetTextValue("DialogMessages.Message.Title.AskUnlock");
+                title = SmartLocalization.LanguageManager.Instance.GetTextValue("DialogMessages.Message.Title.AskUnlock");
                 break;
             case (int)RequestType.SendUnlocks:
                 break;
             default:
                 break;
         }
-        return s;
+        return title;
     }
 
     private string GetMessageDescription(int type, string friendName)
     {
-        string s = String.Empty;
+        string description = String.Empty;
         switch (type)
         {
             case (int)RequestType.Share:
                 break;
             case (int)RequestType.AskLife:
                 // The friend's name comes first, followed by the localized phrase.
-                s = friendName + " " + SmartLocalization.LanguageManager.Instance.GetTextValue("DialogMessages.Message.Desc.AskLife");
+                description = friendName + " " + SmartLocalization.LanguageManager.Instance.GetTextValue("DialogMessages.Message.Desc.AskLife");
                 break;
             case (int)RequestType.SendLife:
-                s = friendName + " " + SmartLocalization.LanguageManager.Instance.GetTextValue("DialogMessages.Message.Desc.SendLife");
+                description = friendName + " " + SmartLocalization.LanguageManager.Instance.GetTextValue("DialogMessages.Message.Desc.SendLife");
                 break;
             case (int)RequestType.AskForUnlocks:
-                s = friendName + " " + SmartLocalization.LanguageManager.Instance.GetTextValue("DialogMessages.Message.Desc.AskUnlock");
+                description = friendName + " " + SmartLocalization.LanguageManager.Instance.GetTextValue("DialogMessages.Message.Desc.AskUnlock");
                 break;
             case (int)RequestType.SendUnlocks:
                 break;
@@ -260,7 +260,7 @@ public class MessageDialog : ScrollableDialog
                 break;
         }
 
-        return s;
+        return description;
     }
 
     /// <summary>

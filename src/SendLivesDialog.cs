@@ -44,8 +44,8 @@ public class SendLivesDialog : ScrollableDialog
         {
             if (ScrollableArea.transform.GetChild(i).GetComponent<tk2dUIToggleControl>().IsOn)
             {
-                RequestData temp = ScrollableArea.transform.GetChild(i).GetComponent<RequestData>();
-                idArray.Add(temp.FriendUID);
+                RequestData request = ScrollableArea.transform.GetChild(i).GetComponent<RequestData>();
+                idArray.Add(request.FriendUID);
             }
         }
 
@@ -126,8 +126,8 @@ public class SendLivesDialog : ScrollableDialog
 
     public void SetMessageList()
     {
-        float insY = 0;
-        int FriendCount = 0;
+        float contentLength = 0;
+        int fullRows = 0;
 
         int j = 0;
 
@@ -143,11 +143,11 @@ public class SendLivesDialog : ScrollableDialog
         // Friends who already have a type 3 request in SentRequests are left out.
         for (int k = 0; k < PlayerData.SentRequests.Count; k++)
         {
-            RequestData tmpRD = PlayerData.SentRequests[k] as RequestData;
+            RequestData sentRequest = PlayerData.SentRequests[k] as RequestData;
 
             for (int m = 0; m < tmpFriends.Count; m++)
             {
-                if (tmpRD.FriendUID == tmpFriends[m].UID && tmpRD.Type == RequestData.REQUEST_SEND_LIFE)
+                if (sentRequest.FriendUID == tmpFriends[m].UID && sentRequest.Type == RequestData.REQUEST_SEND_LIFE)
                 {
                     tmpFriends.RemoveAt(m);
                 }
@@ -156,13 +156,13 @@ public class SendLivesDialog : ScrollableDialog
 
         // Two friends per row, so this counts only full rows. Example: 5 friends gives 2 full rows
         // plus 1 leftover.
-        FriendCount = tmpFriends.Count / 2;
-        Debug.Log("FriendCount " + FriendCount);
+        fullRows = tmpFriends.Count / 2;
+        Debug.Log("FriendCount " + fullRows);
 
         j = 0;
-        for (int i = 0; i < FriendCount; i++)
+        for (int i = 0; i < fullRows; i++)
         {
-            insY += 75;
+            contentLength += 75;
 
             for (int x = 0; x < 2; x++)
             {
@@ -180,11 +180,11 @@ public class SendLivesDialog : ScrollableDialog
 
                 string friendName = tmpFriends[j].Name;
 
-                RequestData tmpRequest = FriendObject.GetComponent<RequestData>();
+                RequestData request = FriendObject.GetComponent<RequestData>();
 
-                tmpRequest.PlayerUID = PlayerData.uid;
-                tmpRequest.FriendUID = tmpFriends[j].UID;
-                tmpRequest.Type = RequestData.REQUEST_SEND_LIFE;
+                request.PlayerUID = PlayerData.uid;
+                request.FriendUID = tmpFriends[j].UID;
+                request.Type = RequestData.REQUEST_SEND_LIFE;
 
                 SetMessageContent(Avatar, Name, tmpFriends[j].UID, friendName);
 
@@ -198,31 +198,31 @@ public class SendLivesDialog : ScrollableDialog
             GameObject FriendObject = (GameObject)Instantiate(FriendInstantiate.gameObject, new Vector3(0, 0, 0), Quaternion.identity);
 
             FriendObject.transform.parent = ScrollableArea.transform;
-            FriendObject.transform.localPosition = new Vector3(314, FriendCount * -75, 0);
-            InviteObject.transform.localPosition = new Vector3(InviteObject.transform.localPosition.x, (FriendCount - 1) * -75, InviteObject.transform.localPosition.z);
+            FriendObject.transform.localPosition = new Vector3(314, fullRows * -75, 0);
+            InviteObject.transform.localPosition = new Vector3(InviteObject.transform.localPosition.x, (fullRows - 1) * -75, InviteObject.transform.localPosition.z);
 
             tk2dSprite Avatar = FriendObject.transform.FindChild("Content").FindChild("Ramcek").FindChild("Avatar").GetComponent<tk2dSprite>();
             EasyFontTextMesh Name = FriendObject.transform.FindChild("Content").FindChild("Name").GetComponent<EasyFontTextMesh>();
 
             string friendName = tmpFriends[j].Name;
 
-            RequestData tmpRequest = FriendObject.GetComponent<RequestData>();
+            RequestData request = FriendObject.GetComponent<RequestData>();
 
-            tmpRequest.PlayerUID = PlayerData.uid;
-            tmpRequest.FriendUID = tmpFriends[j].UID;
-            tmpRequest.Type = RequestData.REQUEST_SEND_LIFE;
+            request.PlayerUID = PlayerData.uid;
+            request.FriendUID = tmpFriends[j].UID;
+            request.Type = RequestData.REQUEST_SEND_LIFE;
 
             SetMessageContent(Avatar, Name, tmpFriends[j].UID, friendName);
 
             j++;
-            insY += 75;
+            contentLength += 75;
         }
 
         if (j > 0)
         {
-            // insY holds 75 per row, the leftover's included. Example: 5 or 6 friends give 3 rows,
-            // so 225 - 300 + 100 = 25.
-            Scroll.ContentLength = insY - 300 + 100;
+            // contentLength holds 75 per row, the leftover's included. Example: 5 or 6 friends give
+            // 3 rows, so 225 - 300 + 100 = 25.
+            Scroll.ContentLength = contentLength - 300 + 100;
         }
         else
         {

@@ -57,9 +57,9 @@ public class UnlockDialog : Dialog
         ButtonVideo.gameObject.SetActive(false);
         ButtonUnlocks.transform.localPosition = new Vector3(0, ButtonUnlocks.transform.localPosition.y, ButtonUnlocks.transform.localPosition.z);
 
-        Transform sib = UnlockBubbleText.transform.parent;
+        Transform bubble = UnlockBubbleText.transform.parent;
 
-        sib.localPosition = new Vector3(70, sib.localPosition.y, sib.localPosition.z);
+        bubble.localPosition = new Vector3(70, bubble.localPosition.y, bubble.localPosition.z);
     }
 
     /// <summary>
@@ -68,21 +68,21 @@ public class UnlockDialog : Dialog
     /// </summary>
     void OnVideoWatched()
     {
-        int x = 997;
+        int advertUid = 997;
 
         WayPoint.InitPlayersUnlock();
 
         if (WayPoint.Players.Length > 0)
         {
-            x = x + WayPoint.Players.Length - 1;
-            WayPoint.Players[WayPoint.Players.Length - 1] = x.ToString();
+            advertUid = advertUid + WayPoint.Players.Length - 1;
+            WayPoint.Players[WayPoint.Players.Length - 1] = advertUid.ToString();
         }
         else
-            WayPoint.Players[0] = x.ToString();
+            WayPoint.Players[0] = advertUid.ToString();
 
         WayPoint.SetMiniPhoto(WayPoint.Players);
 
-        SetAdvertFriendToUnlock(x.ToString());
+        SetAdvertFriendToUnlock(advertUid.ToString());
         StartCoroutine(onVideoWatchedCoroutine());
     }
 
@@ -283,14 +283,14 @@ public class UnlockDialog : Dialog
         yield return null;
     }
 
-    void SetAdvertFriendToUnlock(string unlNumber)
+    void SetAdvertFriendToUnlock(string advertUid)
     {
         RequestData tmpRequest = new RequestData();
         tmpRequest.PlayerUID = PlayerData.uid;
         tmpRequest.FriendUID = PlayerData.uid;
         tmpRequest.Type = RequestData.REQUEST_SEND_UNLOCK;
 
-        PlayerData.SendRequest(unlNumber, tmpRequest.FriendUID, tmpRequest.Type, PlayerData.currentLevel.ToString());
+        PlayerData.SendRequest(advertUid, tmpRequest.FriendUID, tmpRequest.Type, PlayerData.currentLevel.ToString());
     }
 
     /// <summary>
