@@ -24,7 +24,7 @@ public class AchievementsPanel : Area {
 			return;
 		Regionlist = new List<GameObject>();
 		for (int i = 0; i<10; i++) {
-			tk2dUILayout go = Instantiate(itemButton) as tk2dUILayout;
+			tk2dUILayout go = Instantiate(itemButton);
 			t2dScroll.ContentLayoutContainer.AddLayoutAtIndex(go, tk2dUILayoutItem.FixedSizeLayoutItem(),t2dScroll.ContentLayoutContainer.ItemCount - 1);
 			// Copies start in the template's active state, so they are activated explicitly.
 			go.gameObject.SetActive(true);

@@ -22,9 +22,7 @@ public class Area : MonoBehaviour {
 	
 		// For example, 10 items of height 100 on a 768-high screen give 232. The result is
 		// negative when content fits on screen.
-		float contentHeight = ItemScrollCount * ItemHeight - CameraHeight;
-
-		return contentHeight;
+		return ItemScrollCount * ItemHeight - CameraHeight;
 	}
 
 

@@ -65,12 +65,12 @@ public class BuyDialogItem : MonoBehaviour {
 	{
 		while (gameObject.activeInHierarchy)
 		{
-			yield return new WaitForSeconds((float) index * 1f);
+			yield return new WaitForSeconds(index);
 			ParticlesShine.gameObject.SetActive(true);
 			ParticlesShine.Play();
 			while (ParticlesShine.isPlaying) { yield return null; }
 			ParticlesShine.gameObject.SetActive(false);
-			yield return new WaitForSeconds((float) ( 4 - index ) * 1f);
+			yield return new WaitForSeconds(4 - index);
 		}
 	}
 	

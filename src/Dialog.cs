@@ -14,8 +14,7 @@ public class Dialog : MonoBehaviour
 	{
 		// Relies on inactive objects being skipped by FindObjectOfType, so the dialog found is the
 		// one currently shown; with several active, which one is returned is not defined.
-		Dialog dialog = FindObjectOfType<Dialog>();
-		return dialog;
+		return FindObjectOfType<Dialog>();
 	}
 	
 	//---------------------------------------------------------

@@ -108,7 +108,7 @@ public class LeaderboardDialog : ScrollableDialog
                     playerBoard = new Vector3(30, -j * 105 - 27, 0);
                 }
 
-                LeaderboardFriendScript board = Instantiate(LeaderboardFriend) as LeaderboardFriendScript;
+                LeaderboardFriendScript board = Instantiate(LeaderboardFriend);
 
                 board.transform.parent = ScrollableArea.transform;
                 board.transform.localPosition = playerBoard;
