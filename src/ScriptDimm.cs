@@ -10,7 +10,7 @@ public class ScriptDimm : MonoBehaviour {
     tk2dSprite spriteComponent;
     SpriteRenderer spriteRenderer;
 
-    float Value;
+    float targetAlpha;
 
     /// <summary>
     /// Start fully transparent so the first Show fades in from alpha 0.
@@ -35,7 +35,7 @@ public class ScriptDimm : MonoBehaviour {
     /// </summary>
     public void Show(float dimmValue = 0.5f)
     {
-        Value = dimmValue;
+        targetAlpha = dimmValue;
 
         gameObject.SetActive(true);
 
@@ -44,12 +44,12 @@ public class ScriptDimm : MonoBehaviour {
 
         if (spriteComponent != null)
         {
-            StartCoroutine(AnimShow1());
+            StartCoroutine(AnimShowSprite());
         }
 
         if (spriteRenderer != null)
         {
-            StartCoroutine(AnimShow2());
+            StartCoroutine(AnimShowRenderer());
         }
     }
 
@@ -62,20 +62,20 @@ public class ScriptDimm : MonoBehaviour {
 
             if (spriteComponent != null)
             {
-                StartCoroutine(AnimHide1());
+                StartCoroutine(AnimHideSprite());
             }
 
             if (spriteRenderer != null)
             {
-                StartCoroutine(AnimHide2());
+                StartCoroutine(AnimHideRenderer());
             }
         }
     }
 
-    IEnumerator AnimShow1()
+    IEnumerator AnimShowSprite()
     {
         Color startColor = spriteComponent.color;
-        Color finalColor = new Color(spriteComponent.color.r, spriteComponent.color.g, spriteComponent.color.b, Value);
+        Color finalColor = new Color(spriteComponent.color.r, spriteComponent.color.g, spriteComponent.color.b, targetAlpha);
 
         // Real time keeps the fade running while Time.timeScale is 0. At 2.1 per second the fade
         // lasts about 1 / 2.1 ≈ 0.48 s.
@@ -96,7 +96,7 @@ public class ScriptDimm : MonoBehaviour {
         spriteComponent.color = finalColor;
     }
 
-    IEnumerator AnimHide1()
+    IEnumerator AnimHideSprite()
     {
         Color startColor = spriteComponent.color;
         Color finalColor = new Color(spriteComponent.color.r, spriteComponent.color.g, spriteComponent.color.b, 0);
@@ -122,10 +122,10 @@ public class ScriptDimm : MonoBehaviour {
 
 
 
-    IEnumerator AnimShow2()
+    IEnumerator AnimShowRenderer()
     {
         Color startColor = spriteRenderer.color;
-        Color finalColor = new Color(spriteRenderer.color.r, spriteRenderer.color.g, spriteRenderer.color.b, Value);
+        Color finalColor = new Color(spriteRenderer.color.r, spriteRenderer.color.g, spriteRenderer.color.b, targetAlpha);
 
         float startTime = Time.realtimeSinceStartup;
 
@@ -144,7 +144,7 @@ public class ScriptDimm : MonoBehaviour {
     }
 
 
-    IEnumerator AnimHide2()
+    IEnumerator AnimHideRenderer()
     {
         Color startColor = spriteRenderer.color;
         Color finalColor = new Color(spriteRenderer.color.r, spriteRenderer.color.g, spriteRenderer.color.b, 0);
