@@ -15,7 +15,7 @@ public class QuitDialog : Dialog {
 	public void ExitGame()
 	{
 		// Notifications are on unless the option is stored as something other than 1.
-		if (PlayerPrefs.GetInt("opt_notifications", 1) == 1)
+		if (PlayerPrefs.GetInt(SettingsDialog.KEY_NOTIFICATION, 1) == 1)
 		{
 			NotificationManager.Create(NotificationManager.Type.ComeBackToGame, NotificationManager.TIME_COMEBACK);
 			if (PlayerData.lives == 0)
