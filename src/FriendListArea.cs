@@ -368,7 +368,7 @@ public class FriendListArea : Area {
         {
             float t = 0.0f;
             while (t < 1.0f) {
-                PlayerObject.SetScoreText((int)Mathf.Lerp((float)oldScore, (float)score,t));
+                PlayerObject.SetScoreText((int)Mathf.Lerp(oldScore, score,t));
                 yield return null;
                 // Same accelerating timing as AnimPlayer; the number counts from the old score to
                 // the new.

@@ -219,7 +219,7 @@ public class GameController : MonoBehaviour
                     {
 						if (item.isBomb && ScriptAudio.isSounds)
                         {
-							((AudioSource)item.GetComponent<AudioSource>()).Play();
+							item.GetComponent<AudioSource>().Play();
 						}
 					}
 					// Blades are re-enabled only once the dialog is fully off, so a touch on the
@@ -277,7 +277,7 @@ public class GameController : MonoBehaviour
                     {
                         if (!lose)
                         {
-                            ((Collider)pauseButton.GetComponent<Collider>()).enabled = true;
+                            pauseButton.GetComponent<Collider>().enabled = true;
                             var m_goTextPrefab = (ScriptText)Instantiate(goTextPrefab);
                             m_goTextPrefab.OnStateChanged += delegate(ScriptText sender2)
                             {
@@ -304,7 +304,7 @@ public class GameController : MonoBehaviour
                     {
                         if (!lose)
                         {
-                            ((Collider)pauseButton.GetComponent<Collider>()).enabled = true;
+                            pauseButton.GetComponent<Collider>().enabled = true;
                             var m_goTextPrefab = (ScriptText)Instantiate(goTextPrefab);
                             m_goTextPrefab.OnStateChanged += delegate(ScriptText sender2)
                             {
@@ -1309,7 +1309,7 @@ public class GameController : MonoBehaviour
 		}
 
 		ShowStartAnimation();
-		((Collider)pauseButton.GetComponent<Collider>()).enabled = false;
+		pauseButton.GetComponent<Collider>().enabled = false;
 	}
 
     void OnApplicationPause(bool pauseStatus)
@@ -1391,7 +1391,7 @@ public class GameController : MonoBehaviour
     {
         ScriptText goText = (ScriptText)Instantiate(goTextPrefab);
         goText.OnStateChanged += OnGoTextStatusChanged;
-        ((Collider)pauseButton.GetComponent<Collider>()).enabled = true;
+        pauseButton.GetComponent<Collider>().enabled = true;
     }
 
     void OnGoTextStatusChanged(ScriptText sender)
@@ -1471,7 +1471,7 @@ public class GameController : MonoBehaviour
         {
             if (item.isBomb)
             {
-                ((AudioSource)item.GetComponent<AudioSource>()).Pause();
+                item.GetComponent<AudioSource>().Pause();
             }
         }
         pauseDialog.ShowDialog();
