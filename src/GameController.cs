@@ -278,8 +278,8 @@ public class GameController : MonoBehaviour
                         if (!lose)
                         {
                             pauseButton.GetComponent<Collider>().enabled = true;
-                            var m_goTextPrefab = (ScriptText)Instantiate(goTextPrefab);
-                            m_goTextPrefab.OnStateChanged += delegate(ScriptText sender2)
+                            var goText = (ScriptText)Instantiate(goTextPrefab);
+                            goText.OnStateChanged += delegate(ScriptText sender2)
                             {
                                 if (sender2.CurrentState == ScriptText.State.Hided)
                                 {
@@ -305,8 +305,8 @@ public class GameController : MonoBehaviour
                         if (!lose)
                         {
                             pauseButton.GetComponent<Collider>().enabled = true;
-                            var m_goTextPrefab = (ScriptText)Instantiate(goTextPrefab);
-                            m_goTextPrefab.OnStateChanged += delegate(ScriptText sender2)
+                            var goText = (ScriptText)Instantiate(goTextPrefab);
+                            goText.OnStateChanged += delegate(ScriptText sender2)
                             {
                                 if (sender2.CurrentState == ScriptText.State.Hided)
                                 {
