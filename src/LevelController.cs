@@ -377,8 +377,8 @@ public class LevelController : MonoBehaviour
 
         if (bonusFreedomEffect.gameObject.activeSelf)
         {
-            item_type_mask &= ~1;
-            item_type_mask &= ~(1 << 19);
+            item_type_mask &= ~(int)FormationItem.ItemType.Bomba;
+            item_type_mask &= ~(int)FormationItem.ItemType.Balloon;
         }
 
         if (item_type_mask == 0)
