@@ -1389,21 +1389,21 @@ public class LevelController : MonoBehaviour
     /// </summary>
     public void ThrowSpringWave()
     {
-        int moneyCount = 0;
+        int dragonEggLevel = 0;
         if (SwordController.GetSword().HasFeature(SwordController.Type.Vajce, LevelNumber))
         {
-            moneyCount = SwordController.GetSword().GetFeature(SwordController.Type.Vajce).CurrentLevel;
+            dragonEggLevel = SwordController.GetSword().GetFeature(SwordController.Type.Vajce).CurrentLevel;
         }
-        if (moneyCount > 2)
+        if (dragonEggLevel > 2)
         {
             StartCoroutine(AnimSpringWave(5, false));
             StartCoroutine(AnimSpringWave(5, true));
         }
-        else if (moneyCount > 1)
+        else if (dragonEggLevel > 1)
         {
             StartCoroutine(AnimSpringWave(7));
         }
-        else if (moneyCount > 0)
+        else if (dragonEggLevel > 0)
         {
             StartCoroutine(AnimSpringWave(5));
         }
