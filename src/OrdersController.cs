@@ -44,8 +44,7 @@ public class OrdersController : MonoBehaviour
 	{
 		get 
 		{ 
-			int itemsCount = 0; 
-			return itemsCount;
+			return 0;
 		}
 	}
 	
