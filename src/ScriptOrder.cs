@@ -440,7 +440,7 @@ public class ScriptOrder : MonoBehaviour
 	{
 		// Uses 52 as the margin rather than the 10 used in InitOrderTable; for 3 items the width
 		// is 232.
-		int width = orderItems.Count * 60 + 52;
+		int width = orderItems.Count * ITEM_SIZE + 52;
 		Vector3 startPosition = transform.localPosition;
 		// Each OrderNumber steps the docked card 15 units further right and 1 unit deeper in z, so
 		// numbered cards stack side by side without overlapping.
