@@ -346,7 +346,7 @@ public class LevelController : MonoBehaviour
         var itemTypeLength = Common.getCheckedCount(defaultItemTypeMask & FormationItem.ItemTypeEverything);
         var itemTypeIndex = Common.getIndexFromMask(defaultItemTypeMask, UnityEngine.Random.Range(0, itemTypeLength));
 
-        var itemType = (FormationItem.ItemType)((1) << itemTypeIndex);
+        var itemType = (FormationItem.ItemType)(1 << itemTypeIndex);
         if (itemType == FormationItem.ItemType.Oliva)
             OliveCount++;
 
@@ -405,7 +405,7 @@ public class LevelController : MonoBehaviour
         var length = Common.getCheckedCount(item_type_mask);
         var index = Common.getIndexFromMask(item_type_mask, UnityEngine.Random.Range(0, length));
 
-        var itemType = (FormationItem.ItemType)((1) << index);
+        var itemType = (FormationItem.ItemType)(1 << index);
 
         // Each item gets its own depth so that overlapping items do not draw through each other.
         position.z = GetFreeIndent(itemType, FormationItem.BonusType.None);
@@ -1420,7 +1420,7 @@ public class LevelController : MonoBehaviour
             // Unlike the other pickers, this one does not limit the mask to ItemTypeEverything.
             var itemTypeLength = Common.getCheckedCount(defaultItemTypeMask);
             var itemTypeIndex = Common.getIndexFromMask(defaultItemTypeMask, UnityEngine.Random.Range(0, itemTypeLength));
-            var itemType = (FormationItem.ItemType)((1) << itemTypeIndex);
+            var itemType = (FormationItem.ItemType)(1 << itemTypeIndex);
             if (itemType == FormationItem.ItemType.Oliva)
                 OliveCount++;
 
