@@ -189,7 +189,7 @@ public class OrdersController : MonoBehaviour
 	private IEnumerator AnimShow(OrderbarDelegate callback)
 	{
 		// Every card gets the same delay; with three cards that is 0.9 s.
-		float delay = (orders.Count) * 0.3f;
+		float delay = orders.Count * 0.3f;
 		// Cards appear from last to first 0.3 s apart; the callback waits for the first card's
 		// longer show plus padding.
 		for (int i=orders.Count-1; i>=0; i--)

@@ -25,7 +25,7 @@ public class ScriptOrderItem : ScriptItem
 			{
 				if (completedSprite != null) completedSprite.gameObject.SetActive(false);
 				if (countMesh != null) countMesh.gameObject.SetActive(true);
-				if (countMesh != null) countMesh.text = (Count).ToString();
+				if (countMesh != null) countMesh.text = Count.ToString();
 			}
 			else
 			{
