@@ -525,7 +525,7 @@ public static class PlayerData
 		int SpriteHeight = 64;
 		while (SpriteSize > 2048) 
 		{
-			SpriteSize = (int)(SpriteSize / 2); 
+			SpriteSize = SpriteSize / 2; 
 			SpriteHeight *= 2;
 		}
 		

@@ -6,8 +6,8 @@ public static class ScriptAudio
 	
 	static ScriptAudio()
 	{
-		_isSounds = PlayerPrefs.GetInt("isSounds", (int)1) == 0 ? false : true;
-		_isMusic = PlayerPrefs.GetInt("isMusic", (int)1) == 0 ? false : true;
+		_isSounds = PlayerPrefs.GetInt("isSounds", 1) == 0 ? false : true;
+		_isMusic = PlayerPrefs.GetInt("isMusic", 1) == 0 ? false : true;
 		
 		GameObject _audioObj = new GameObject("AudioObject");
 		
