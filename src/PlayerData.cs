@@ -358,7 +358,7 @@ public static class PlayerData
 			RequestData request = (PlayerRequests[i] as RequestData);
 			// Type 6 requests are never counted as incoming here. GetReceivedMessage skips them as
 			// well.
-			if(request.Type == 6){
+			if(request.Type == RequestData.REQUEST_UNLOCK){
 				continue;
 			}
 			if (request.FriendUID == uid)
@@ -1287,7 +1287,7 @@ public static class PlayerData
 		{
 			RequestData request = (list[i] as RequestData);
 			if (request.FriendUID != uid) continue;
-			if (request.Type == 5 || request.Type == 6)continue;
+			if (request.Type == RequestData.REQUEST_SEND_UNLOCK || request.Type == RequestData.REQUEST_UNLOCK)continue;
 			  temp.Add(request);
 		}
 		return temp;
@@ -1298,7 +1298,7 @@ public static class PlayerData
         for (int i = list.Count - 1; i >= 0; i--) {
             RequestData request = (list[i] as RequestData);
             if (request.FriendUID != uid) continue;
-			if (request.Type == 5)
+			if (request.Type == RequestData.REQUEST_SEND_UNLOCK)
                 temp.Add(request);
         }
         return temp;
