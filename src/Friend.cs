@@ -134,7 +134,7 @@ public class Friend
     {
         if (isVirtual)
         {
-            for (int i = 1; i <= 126; i++)
+            for (int i = 1; i <= WayPointsController.LAST_LEVEL; i++)
             {
                 LevelController tmpLC = ScriptLevelUpdater.GetLevel(i);
 
@@ -148,7 +148,7 @@ public class Friend
     {
         if (isVirtual)
         {
-            for (int i = 1; i <= 126; i++)
+            for (int i = 1; i <= WayPointsController.LAST_LEVEL; i++)
             {
                 LevelController tmpLC = ScriptLevelUpdater.GetLevel(i);
                 Scores.Add(tmpLC.ScoreTarget2);
@@ -161,7 +161,7 @@ public class Friend
     {
         if (isVirtual)
         {
-            for (int i = 1; i <= 126; i++)
+            for (int i = 1; i <= WayPointsController.LAST_LEVEL; i++)
             {
                 LevelController tmpLC = ScriptLevelUpdater.GetLevel(i);
                 Scores.Add(tmpLC.ScoreTarget3);

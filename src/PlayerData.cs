@@ -1434,7 +1434,7 @@ public static class PlayerData
 		}		
 		// One cup per level from 1 to 126, given to that level's top entry. The player is matched
 		// by uid, because SortScoresByLevel builds a separate player object each time.
-		for(int i = 1; i < 126+1; i++){
+		for(int i = 1; i < WayPointsController.LAST_LEVEL+1; i++){
 			List<Friend> levelFriends = SortScoresByLevel(i);
 			if(levelFriends[0].UID == uid){
 				player.AddCup();	
