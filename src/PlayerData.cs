@@ -1365,8 +1365,6 @@ public static class PlayerData
 		return null;
 	}
 
-	private static System.Comparison<Friend> mh;
-
 	public static List<Friend> SortScoresByLevel(int level){
 		List<Friend> friendsF = new List<Friend>();
 
@@ -1413,8 +1411,6 @@ public static class PlayerData
 		});
 		return friendsF;
 	}
-
-	private static System.Comparison<Friend> mi;
 
 	public static List<Friend> SortFriendsByCups(){
 		List<Friend> friendsF = new List<Friend>();
