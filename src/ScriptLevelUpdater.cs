@@ -78,9 +78,9 @@ public static class ScriptLevelUpdater
 		{    
 			if(_coroutineObject == null)
 			{
-				GameObject _coroutineObject = new GameObject("LevelUpdater");
-				Object.DontDestroyOnLoad(_coroutineObject);
-				ScriptLevelUpdater._coroutineObject = _coroutineObject.AddComponent<CoroutineRunner>();
+				GameObject runnerObject = new GameObject("LevelUpdater");
+				Object.DontDestroyOnLoad(runnerObject);
+				ScriptLevelUpdater._coroutineObject = runnerObject.AddComponent<CoroutineRunner>();
 			}
 			_coroutineObject.StartCoroutine(OpenUrl());
 		}
@@ -114,9 +114,9 @@ public static class ScriptLevelUpdater
 
 	private static IEnumerator DownloadAssetFileNew()
 	{
-		WWW fileUrl = WWW.LoadFromCacheOrDownload(newUrl, 1);
-		yield return fileUrl;
-		bundle = fileUrl.assetBundle;
+		WWW bundleDownload = WWW.LoadFromCacheOrDownload(newUrl, 1);
+		yield return bundleDownload;
+		bundle = bundleDownload.assetBundle;
 
 		int newVersion = ScriptLevelUpdater.GetNewVersionCode(newUrl);
 		if(PlayerPrefs.GetInt(ID_VER, 0) != newVersion)
