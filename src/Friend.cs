@@ -127,7 +127,7 @@ public class Friend
     }
 
     /// <summary>
-    /// Boy uses ScoreTarget1 for levels 1 to 126; Woman uses ScoreTarget2 and Character uses
+    /// Boy uses ScoreTarget1 for levels 1 to 126; Woman uses ScoreTarget2 and Man uses
     /// ScoreTarget3. TotalScores keeps the running sum.
     /// </summary>
     private void SetVirtualScore1()
@@ -136,10 +136,10 @@ public class Friend
         {
             for (int i = 1; i <= WayPointsController.LAST_LEVEL; i++)
             {
-                LevelController tmpLC = ScriptLevelUpdater.GetLevel(i);
+                LevelController levelData = ScriptLevelUpdater.GetLevel(i);
 
-                Scores.Add(tmpLC.ScoreTarget1);
-                TotalScores += tmpLC.ScoreTarget1;
+                Scores.Add(levelData.ScoreTarget1);
+                TotalScores += levelData.ScoreTarget1;
             }
         }
     }
@@ -150,9 +150,9 @@ public class Friend
         {
             for (int i = 1; i <= WayPointsController.LAST_LEVEL; i++)
             {
-                LevelController tmpLC = ScriptLevelUpdater.GetLevel(i);
-                Scores.Add(tmpLC.ScoreTarget2);
-                TotalScores += tmpLC.ScoreTarget2;
+                LevelController levelData = ScriptLevelUpdater.GetLevel(i);
+                Scores.Add(levelData.ScoreTarget2);
+                TotalScores += levelData.ScoreTarget2;
             }
         }
     }
@@ -163,9 +163,9 @@ public class Friend
         {
             for (int i = 1; i <= WayPointsController.LAST_LEVEL; i++)
             {
-                LevelController tmpLC = ScriptLevelUpdater.GetLevel(i);
-                Scores.Add(tmpLC.ScoreTarget3);
-                TotalScores += tmpLC.ScoreTarget3;
+                LevelController levelData = ScriptLevelUpdater.GetLevel(i);
+                Scores.Add(levelData.ScoreTarget3);
+                TotalScores += levelData.ScoreTarget3;
             }
         }
     }
