@@ -1597,10 +1597,10 @@ public static class PlayerData
 		GameObject go = GameObject.Find("Sync");
 		if (go == null)
 		{
-			GameObject go2 = new GameObject();
-			go2.name = "Sync";
+			GameObject syncObject = new GameObject();
+			syncObject.name = "Sync";
 			
-			Sync syncscript = go2.AddComponent<Sync>();
+			Sync syncscript = syncObject.AddComponent<Sync>();
 			syncscript.Init();
 			
 			return  syncscript;
