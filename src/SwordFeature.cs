@@ -52,12 +52,12 @@ public class SwordFeature {
         // Text keys exist only for suffixes 1 to 3, so any level of 3 or more reuses the third
         // text.
         get {            
-            int desc = CurrentLevel + 1;
+            int textSuffix = CurrentLevel + 1;
             string txt;
-            if (desc > 3) {
+            if (textSuffix > 3) {
                 txt = LanguageManager.Instance.GetTextValue(description + "3");
             } else {
-                txt = LanguageManager.Instance.GetTextValue(description + desc);
+                txt = LanguageManager.Instance.GetTextValue(description + textSuffix);
             }
             switch (Type) {
                 case SwordController.Type.Combo:
@@ -82,9 +82,9 @@ public class SwordFeature {
                 case SwordController.Type.Freedom:
                     // Level 0 text has no placeholder, level 1 text takes one bonus and level 2
                     // and above take two.
-                    if (desc == 1) {
+                    if (textSuffix == 1) {
                         return txt;
-                    } else if(desc == 2) {                        
+                    } else if(textSuffix == 2) {                        
                         return string.Format(txt, GetBonus1Desc());
                     } else {
                         return string.Format(txt, GetBonus2Desc(), GetBonus1Desc());
